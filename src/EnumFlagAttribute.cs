@@ -1,0 +1,16 @@
+using UnityEngine;
+
+/// <summary>
+/// Carries an optional enum name for a property drawer.
+/// </summary>
+public class EnumFlagAttribute : PropertyAttribute
+{
+    public string enumName;
+
+    public EnumFlagAttribute() { }
+
+    public EnumFlagAttribute(string name)
+    {
+        enumName = name;
+    }
+}
