@@ -97,9 +97,9 @@ public class CheatsManager : MonoBehaviour
         if (null == ValleMexController.Instance || !ValleMexController.Instance.IsInitialized)
             return;
 
-        ksdkVersionText.text = ValleMex.GetVersion();
-        ksdkCoreUserIdText.text = ValleMex.GetCoreUserId().ToString();
-        ksdkInstallIdText.text = ValleMex.GetInstallId();
+        ksdkVersionText.text = ValleMex.ValleMex.GetVersion();
+        ksdkCoreUserIdText.text = ValleMex.ValleMex.GetCoreUserId().ToString();
+        ksdkInstallIdText.text = ValleMex.ValleMex.GetInstallId();
     }
 
     private void Start()

@@ -211,6 +211,7 @@ public class GameConfig : MonoBehaviour
         shop_time_to_pc = CSVReader.Read("CSV/shop_time_to_pc");
         shop_sc1_to_pc = CSVReader.Read("CSV/shop_sc1_to_pc");
         shop_sc2_to_pc = CSVReader.Read("CSV/shop_sc2_to_pc");
+        gacha = CSVReader.Read("CSV/gacha");
 
         orders = CSVReader.Read("CSV/orders" + FTUEKey);
         predefined_orders = CSVReader.Read("CSV/orders_tutorial" + FTUEKey);

@@ -60,6 +60,38 @@ public static class GameTracker
 		Invalid = 2147483647
 	}
 
+	/// <summary>
+	/// Funnel ids of the first unlock of each guest's room (the funnel step before decorating it).
+	/// </summary>
+	public enum EventCategory
+	{
+		GuestUnlockTired = 2,
+		GuestUnlockBusy = 9,
+		GuestUnlockBye = 24
+	}
+
+	/// <summary>
+	/// Funnel ids of steps outside the tutorial's own numbering.
+	/// </summary>
+	public enum GameFunnelSteps
+	{
+		EXIT_POPUP = 5,
+		START_EDIT_HOTEL_NAME = 9,
+		END_EDIT_HOTEL_NAME = 10,
+		EXIT_EDIT_HOTEL_NAME = 11
+	}
+
+	/// <summary>
+	/// Checkpoints of the GameFunnelSteps steps (never 0, which means the next automatic one).
+	/// </summary>
+	public enum GameFunnelStepsUD
+	{
+		START_EDIT_HOTEL_NAME = 15,
+		END_EDIT_HOTEL_NAME = 16,
+		EXIT_EDIT_HOTEL_NAME = 17,
+		EXIT_POPUP = 32
+	}
+
 	public static class ParamsHelper
 	{
 		private const int MAX_PARAM = 50;
@@ -81,8 +113,8 @@ public static class GameTracker
 			{
 				pool[num] = new object[num + 3];
 			};
-			long coreUserId = ValleMex.GetCoreUserId();
-			string installId = ValleMex.GetInstallId();
+			long coreUserId = ValleMex.ValleMex.GetCoreUserId();
+			string installId = ValleMex.ValleMex.GetInstallId();
 			long num2 = Epoch.Current();
 			// The returned array is shared by every call with the same argument count, so it must
 			// be consumed (serialized) before the next Set call with that count overwrites it.
@@ -142,7 +174,7 @@ public static class GameTracker
 	{
 		object[] value = ParamsHelper.Set(args);
 		string text = JsonMapper.ToJson(value);
-		Result arg = ValleMex.AnalyticsTrackEvent((int)eventId, text);
+		Result arg = ValleMex.ValleMex.AnalyticsTrackEvent((int)eventId, text);
 		HandleLog(eventId, arg, text);
 	}
 
@@ -240,14 +272,22 @@ public static class GameTracker
 		TrackCustom(EventID.BuildingUpdateUnlock2, playerLevel, buildingId, slotId, sc, hc);
 	}
 
-	public static void TrackBuildingUpdateSpeedUp(int playerLevel, int buildingId, int timeLeftSec)
+	/// <summary>
+	/// An unlock that cost nothing and took no slot.
+	/// </summary>
+	public static void TrackBuildingUpdateUnlock(int level, int buildingId)
 	{
-		TrackCustom(EventID.BuildingUpdateSpeedUp2, playerLevel, buildingId, timeLeftSec);
+		TrackBuildingUpdateUnlock(level, buildingId, 0, 0, 0);
 	}
 
-	public static void TrackBuildingUpdateSpeedUpFail(int playerLevel, int buildingId, int timeLeftSec, string reason, int hcMissing)
+	public static void TrackBuildingUpdateSpeedUp(int level, int target, int secondsRemaining)
 	{
-		TrackCustom(EventID.BuildingUpdateSpeedUpFail2, playerLevel, buildingId, timeLeftSec, reason, hcMissing);
+		TrackCustom(EventID.BuildingUpdateSpeedUp2, level, target, secondsRemaining);
+	}
+
+	public static void TrackBuildingUpdateSpeedUpFail(int level, int target, int secondsRemaining, string reason, int insufficient)
+	{
+		TrackCustom(EventID.BuildingUpdateSpeedUpFail2, level, target, secondsRemaining, reason, insufficient);
 	}
 
 	public static void TrackGrandBuildingOpen(int playerlevel, int buildingId, int funnelid, int slots)
@@ -269,6 +309,11 @@ public static class GameTracker
 	{
 		// This reports under the BonusRewardCollect3 id, not BonusRewardCollect2.
 		TrackCustom(EventID.BonusRewardCollect3, playerLevel, guestId, pointsRequired, HC, FC, Fragment);
+	}
+
+	public static void TrackBonusRewardCollect(int playerLevel, int guestId, int pointsRequired, int HC)
+	{
+		TrackBonusRewardCollect(playerLevel, guestId, pointsRequired, HC, 0, 0);
 	}
 
 	public static void TrackOrderRewardAvail(int playerLevel, int guestId, int orderId, int xp, int sc)
@@ -317,6 +362,14 @@ public static class GameTracker
 	}
 
 	/// <summary>
+	/// Spending that belongs to no order.
+	/// </summary>
+	public static void TrackItemSpend(int playerLevel, int spendItemId, int spendItemCount, string reason, int reasonId, int buildingId)
+	{
+		TrackItemSpend(playerLevel, spendItemId, spendItemCount, reason, reasonId, buildingId, 0);
+	}
+
+	/// <summary>
 	/// Settigns shares its numeric value with Max, so ToString on this id in HandleLog may print
 	/// either name.
 	/// </summary>
@@ -343,6 +396,14 @@ public static class GameTracker
 	public static void TrackHint(int playerLevel, string hintId, string hintText, int hint)
 	{
 		TrackCustom(EventID.Hints, playerLevel, hintId, hintText, hint);
+	}
+
+	/// <summary>
+	/// A hint tapped open: the first of its hint steps.
+	/// </summary>
+	public static void TrackHint(int playerLevel, string hintId, string hintText)
+	{
+		TrackHint(playerLevel, hintId, hintText, 1);
 	}
 
 	public static void TrackEnterRoom(int playerLevel, int roomId, int roomSize, int decoAmount, int roomRating, int guestOccupy)
@@ -388,6 +449,11 @@ public static class GameTracker
 		// This saves the raw checkpoint without the offset, which is the form _checkpoint is read
 		// back in.
 		PlayerPrefs.SetInt("tutorialCheckpoint", num4);
+	}
+
+	public static void TrackFunnel(string funnelName, EventCategory eventCategory, string eventName)
+	{
+		TrackFunnel(funnelName, (int)eventCategory, eventName);
 	}
 
 	public static void TrackDecoPick(int playerLevel, int decoId, int result)

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using King.Core.Json;
-using Persister;
+using static Persister;
 using Newtonsoft.Json;
 using UnityEngine;
 

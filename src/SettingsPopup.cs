@@ -20,7 +20,7 @@ public class SettingsPopup : MonoBehaviour
         while(m_CoreUserId == 0)
         {
             yield return new WaitForSeconds(1);
-            m_CoreUserId = ValleMex.GetCoreUserId();
+            m_CoreUserId = ValleMex.ValleMex.GetCoreUserId();
             m_Text.text += m_CoreUserId.ToString();
         }
     }

@@ -4,8 +4,6 @@ using Grand;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Linq;
-using DigitalRubyShared;
-using SimpleJSON;
 using UnityEngine.SceneManagement;
 using DG.Tweening;
 using TMPro;

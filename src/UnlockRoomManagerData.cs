@@ -1,4 +1,4 @@
-using Persister;
+using static Persister;
 
 /// <summary>
 /// Saved snapshot of one room unlock manager, with type and state stored as enum names.

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Persister;
+using static Persister;
 
 /// <summary>
 /// Saved unlock states of rooms, keyed by room type name followed by local id.

@@ -44,8 +44,8 @@ public class ValleMexController : MonoBehaviour
 			Result initializeResult =
 			valleMex.Initialize(Config.ToInitParameterList());
 			UberDebug.LogChannel("KSDK", "ValleMex initialization result: " + initializeResult);
-			UberDebug.LogChannel("KSDK", "Got coreUserId " + ValleMex.GetCoreUserId());
-			UberDebug.LogChannel("KSDK", "Got installId " + ValleMex.GetInstallId());
+			UberDebug.LogChannel("KSDK", "Got coreUserId " + ValleMex.ValleMex.GetCoreUserId());
+			UberDebug.LogChannel("KSDK", "Got installId " + ValleMex.ValleMex.GetInstallId());
 		}
 		catch (DllNotFoundException)
 		{

@@ -3,7 +3,7 @@ namespace ValleMex.Unity
     using System;
     using King.Core;
     using UnityEngine;
-    using ValleMex.Unity.Util;
+    using global::ValleMex.Unity.Util;
     using King.Core.Json;
 
     public class ValleMexAnalytics : IValleMexEventHandler

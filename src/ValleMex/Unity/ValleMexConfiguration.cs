@@ -1,7 +1,6 @@
 namespace ValleMex.Unity
 {
     using UnityEngine;
-    using UnityEngine.Serialization;
     using System.Collections.Generic;
 
     [CreateAssetMenu(menuName = "King/ValleMex Configuration")]

@@ -1,0 +1,9 @@
+namespace King.Config
+{
+	/// <summary>
+	/// Named by an alias in GameLoop; holds nothing.
+	/// </summary>
+	public class Config
+	{
+	}
+}

@@ -1,0 +1,10 @@
+// Stand-in for UnityEngine.EventSystems.RaycastResult (Unity 5.5): one object hit under the pointer.
+namespace UnityEngine.EventSystems
+{
+	public struct RaycastResult
+	{
+		public GameObject gameObject { get; set; }
+
+		public BaseRaycaster module;
+	}
+}

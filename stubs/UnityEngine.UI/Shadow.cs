@@ -1,0 +1,25 @@
+// Stand-in for UnityEngine.UI.BaseMeshEffect, Shadow and Outline (Unity 5.5): the effect colour is
+// kept; nothing is drawn.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	public abstract class BaseMeshEffect : UIBehaviour
+	{
+	}
+
+	public class Shadow : BaseMeshEffect
+	{
+		private Color m_EffectColor = new Color(0f, 0f, 0f, 0.5f);
+
+		public Color effectColor
+		{
+			get { return m_EffectColor; }
+			set { m_EffectColor = value; }
+		}
+	}
+
+	public class Outline : Shadow
+	{
+	}
+}
