@@ -37,15 +37,18 @@ public static class CSVReader
 	}
 
 	/// <summary>
-	/// Each line as a key (first cell) and a value (second cell), the column-name line included,
-	/// in file order.
+	/// Each line as a key (first cell) and a value (the rest of the line, so unquoted commas stay
+	/// in it), the column-name line included, in file order.
 	/// </summary>
 	public static Dictionary<string, object> ReadAsKVPMap(string path)
 	{
 		var map = new Dictionary<string, object>();
-		foreach (var cells in ReadLines(path))
+		foreach (var line in ReadLines(path))
 		{
-			map[cells[0]] = cells.Count > 1 ? ParseCell(cells[1]) : string.Empty;
+			int comma = line.IndexOf(',');
+			string key = SplitLine(line)[0];
+			string value = comma < 0 ? string.Empty : line.Substring(comma + 1).Trim();
+			map[key] = ParseCell(value.StartsWith("\"") ? SplitLine(value)[0] : value);
 		}
 		return map;
 	}
@@ -54,8 +57,9 @@ public static class CSVReader
 	{
 		var rows = new List<Dictionary<string, object>>();
 		List<string> header = null;
-		foreach (var cells in ReadLines(path))
+		foreach (var line in ReadLines(path))
 		{
+			var cells = SplitLine(line);
 			if (null == header)
 			{
 				header = cells;
@@ -71,8 +75,8 @@ public static class CSVReader
 		return rows;
 	}
 
-	/// <summary> The cells of every line that has a non-empty first cell. </summary>
-	private static List<List<string>> ReadLines(string path)
+	/// <summary> Every line of the resource whose first cell is not empty. </summary>
+	private static List<string> ReadLines(string path)
 	{
 		var asset = Resources.Load<TextAsset>(path);
 		if (null == asset)
@@ -80,13 +84,12 @@ public static class CSVReader
 			throw new ArgumentException("Missing CSV resource: " + path);
 		}
 
-		var lines = new List<List<string>>();
+		var lines = new List<string>();
 		foreach (var line in asset.text.Split(new[] { "\r\n", "\n", "\r" }, StringSplitOptions.None))
 		{
-			var cells = SplitLine(line);
-			if (0 < cells[0].Length)
+			if (0 < SplitLine(line)[0].Length)
 			{
-				lines.Add(cells);
+				lines.Add(line);
 			}
 		}
 		return lines;

@@ -42,6 +42,9 @@ public class DecoData {
     [JsonConstructor]
     private DecoData() : this(0, 0, 0, Vector3.zero, 0, false) { }
     
+    public DecoData(int instanceId, int typeId, int roomId, Vector3 position, int orientation)
+        : this(instanceId, typeId, roomId, position, orientation, false) { }
+
     public DecoData(int instanceId, int typeId, int roomId, Vector3 position, int orientation, bool flipped) {
         this.instanceId = instanceId;
         this.typeId = typeId;

@@ -58,7 +58,13 @@ public class DecoStaticData
         Style1 = 1,
         Style2 = 2,
         Style3 = 3,
-        Max
+        Max,
+
+        // The style meter's names for the same values.
+        Absence = None,
+        Feminine = Style1,
+        Masculine = Style2,
+        Homey = Style3,
     }
 
     /// <summary>

@@ -52,7 +52,7 @@ public class HotelBasementManager : MonoBehaviour
     }
 
     [StaticClean]
-    private void StaticClean()
+    private static void StaticClean()
     {
         instance = null;
     }

@@ -16,6 +16,17 @@ public class HotelTouchManager : MonoBehaviour, TouchManager
 		IN_TRANSITION,
 		SELECTION,
 		BUILD_BASEMENT,
+		// Not entered by the hotel's own transitions (a mill is entered as ROOM); callers test it.
+		KITCHEN,
+		EDITOR,
+	}
+
+	/// <summary>
+	/// The view modes under their older names.
+	/// </summary>
+	public static class HotelViewMode
+	{
+		public const ViewMode EditorMode = ViewMode.EDITOR;
 	}
 
 	public delegate void OnTransitionToRoomCompleteDelegate();

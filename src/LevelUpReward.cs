@@ -11,6 +11,7 @@ public class LevelUpReward
     public enum RewardType
     {
         PRODUCT,
+        PRODUCTS = PRODUCT,
         KEY,
         ROOM_UNLOCK,
         PRODUCT_UNLOCK,

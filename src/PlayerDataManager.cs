@@ -75,7 +75,7 @@ public class PlayerDataManager : MonoBehaviour
     }
 
     [StaticClean]
-    void StaticClean()
+    static void StaticClean()
     {
         instance = null;
     }

@@ -425,3 +425,201 @@ internal class AffordableGuestRoomExists : Query
 		return false;
 	}
 }
+
+internal class AffordableGuestRoomHintTextFormatter : HintTextFormatter
+{
+	private Context blackboard;
+	private const string _textKey = "affordable_guest_room_name";
+	public AffordableGuestRoomHintTextFormatter( Context _blackboard )
+	{
+		blackboard = _blackboard;
+	}
+
+	public string GetTextKey()
+	{
+		return _textKey;
+	}
+	public string Format( string template )
+	{
+		var m_Key = blackboard.getFactAsString( _textKey );
+		var m_RoomName = TextManager.Instance.GetText( m_Key );
+		return string.Format( template, m_RoomName );
+	}
+}
+
+/// <summary>
+/// The next floor can be built now: one is left, the player has its level and star rating, and
+/// its cost is affordable.
+/// </summary>
+internal class UnlockableFloorExists : Query
+{
+	public UnlockableFloorExists() { }
+
+	public override bool Verify( Context blackboard )
+	{
+		var progression = ProgressionModel.Instance;
+		int nextFloor = progression.currentHotelLevel + 1;
+		if( GameConfig.Instance.totalFloors <= progression.currentHotelLevel || int.MaxValue == progression.GetFloorUnlockLevel( nextFloor ) )
+		{
+			return false;
+		}
+
+		int coinCost, requiredLevel, requiredRating;
+		progression.GetNextFloorUnlockCostAndLevel( out coinCost, out requiredLevel, out requiredRating );
+		int currentRating = null == HotelManager.Instance ? 0 : HotelManager.Instance.GetCurrentTotalStarRating();
+		return requiredLevel <= progression.currentLevel
+			&& requiredRating <= currentRating
+			&& Currency.Instance.CanAffordSoft1( coinCost );
+	}
+}
+
+/// <summary>
+/// An unlocked guest room whose next level the player has reached and can pay for. The first one
+/// leaves its name and transform for the formatter and the camera pan.
+/// </summary>
+internal class UpgradableGuestRoomExists : Query
+{
+	public UpgradableGuestRoomExists() { }
+
+	public override bool Verify( Context blackboard )
+	{
+		foreach( var urm in UnlockRoomManager.GetUnlockedGuestRooms() )
+		{
+			var room = urm.GetComponent<IRoomController>();
+			if( null == room || !room.CanUpgrade() )
+			{
+				continue;
+			}
+			var nextLevelData = room.staticData.GetLevelData( room.level + 1 );
+			if( Currency.Instance.CanAffordSoft1( nextLevelData.upgradeCost ) )
+			{
+				blackboard.addFact( "upgradable_guest_room_name", room.staticData.nameKey );
+				blackboard.cameraTarget = urm.transform;
+				return true;
+			}
+		}
+
+		return false;
+	}
+}
+
+internal class UpgradableGuestRoomHintTextFormatter : HintTextFormatter
+{
+	private Context blackboard;
+	private const string _textKey = "upgradable_guest_room_name";
+	public UpgradableGuestRoomHintTextFormatter( Context _blackboard )
+	{
+		blackboard = _blackboard;
+	}
+
+	public string GetTextKey()
+	{
+		return _textKey;
+	}
+	public string Format( string template )
+	{
+		var m_Key = blackboard.getFactAsString( _textKey );
+		var m_RoomName = TextManager.Instance.GetText( m_Key );
+		return string.Format( template, m_RoomName );
+	}
+}
+
+/// <summary>
+/// An unlocked guest room whose next level the player has reached but which is not full of
+/// decorations yet: the goal is to fill it. Verify keeps the room's name and how many decorations
+/// are missing, and Format puts them in the template as {0} and {1}.
+/// </summary>
+internal class GuestRoomUpgradeGoalExists : Query, HintTextFormatter
+{
+	private const string _textKey = "guest_room_upgrade_goal";
+	private string m_RoomNameKey = string.Empty;
+	private int m_MissingDecoCount;
+
+	public GuestRoomUpgradeGoalExists() { }
+
+	public override bool Verify( Context blackboard )
+	{
+		foreach( var urm in UnlockRoomManager.GetUnlockedGuestRooms() )
+		{
+			var room = urm.GetComponent<IRoomController>();
+			if( null == room || !room.CanUpgrade() || room.IsFull() )
+			{
+				continue;
+			}
+			m_RoomNameKey = room.staticData.nameKey;
+			m_MissingDecoCount = room.GetRoomMaxDecoCount() - room.GetDecoCount();
+			blackboard.cameraTarget = urm.transform;
+			return true;
+		}
+
+		return false;
+	}
+
+	public string GetTextKey()
+	{
+		return _textKey;
+	}
+	public string Format( string template )
+	{
+		var m_RoomName = TextManager.Instance.GetText( m_RoomNameKey );
+		return string.Format( template, m_RoomName, m_MissingDecoCount );
+	}
+}
+
+/// <summary>
+/// A finished product has waited to be collected for more than the given seconds, counted from the
+/// "SLOTID_ready_time" fact HintSystem records when a refinement completes. The first one leaves
+/// its product name for the formatter.
+/// </summary>
+internal class CollectibleProductExistsTimeGreaterThan : Query
+{
+	double elapse;
+
+	public CollectibleProductExistsTimeGreaterThan( int seconds )
+	{
+		elapse = seconds;
+	}
+
+	public override bool Verify( Context blackboard )
+	{
+		DateTime currentTime = DateTime.UtcNow;
+		foreach( var refinement in Refinements.Contents.Values )
+		{
+			string factname = refinement.SlotId + "_ready_time";
+			if( !refinement.isCompleted || !blackboard.FactExistsAsNumber( factname ) )
+			{
+				continue;
+			}
+			var readyTime = blackboard.getFactAsNumber( factname ).FromUnixTime();
+			if( (currentTime - readyTime).TotalSeconds > elapse )
+			{
+				var product = ProductStaticData.Get( refinement.ProductId );
+				blackboard.addFact( "collectible_product_name", null == product ? string.Empty : product.nameKey );
+				return true;
+			}
+		}
+
+		return false;
+	}
+}
+
+internal class CollectibleProductHintTextFormatter : HintTextFormatter
+{
+	private Context blackboard;
+	private const string _textKey = "collectible_product_name";
+	public CollectibleProductHintTextFormatter( Context _blackboard )
+	{
+		blackboard = _blackboard;
+	}
+
+	public string GetTextKey()
+	{
+		return _textKey;
+	}
+	public string Format( string template )
+	{
+		var m_Key = blackboard.getFactAsString( _textKey );
+		var m_ProductName = TextManager.Instance.GetText( m_Key );
+		return string.Format( template, m_ProductName );
+	}
+}

@@ -128,6 +128,11 @@ public class RoomStyleMeterController : MonoBehaviour
 
 	//--------------------------------------------------------------------------
 
+	public void SetMaxStar(int maxStar)
+	{
+		SetMaxStar(maxStar, false);
+	}
+
 	public void SetMaxStar(int maxStar, bool showUpgradeStar)
 	{
 		m_MaxStar = maxStar;

@@ -12,6 +12,7 @@ public class SettingsToggle : MonoBehaviour {
 
     public enum ToggleType {
         SOUND = 0,
+        SOUNDEFFECT = SOUND,
         MUSIC = 1,
     }
 

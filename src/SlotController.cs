@@ -14,6 +14,8 @@ public class SlotController : MonoBehaviour
     {
         Unlocked,
         LockedByLevel,
+        // The same state, as MillSlotQueueController names it (a slot on a page not yet unlocked).
+        Locked = LockedByLevel,
         CanUpgrade,
 
         Max,

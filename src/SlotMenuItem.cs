@@ -47,7 +47,7 @@ public class SlotMenuItem : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
             m_RaycastResults = new List<RaycastResult>();
     }
 
-    public void Initialize(int productTypeId, ProductTooltip tooltip, bool unlocked, bool unknown)
+    public void Initialize(int productTypeId, ProductTooltip tooltip, bool unlocked, bool unknown = false)
     {
         m_ProductTypeId = productTypeId;
 

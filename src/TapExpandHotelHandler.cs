@@ -143,7 +143,7 @@ public class TapExpandHotelHandler : MonoBehaviour
 
         int requiredFloor = currentFloor + 1;
         // Fills the shared list with every guest for the next floor, locked or not.
-        GuestStaticData.GetAllNonAlloc( m_GuestList, requiredFloor, onlyLockedGuests: false );
+        GuestStaticData.GetAllNonAlloc( m_GuestList, requiredFloor, accumulateFloor: false );
 
         popUp.Initialize(
             currentFloor + 1, 
@@ -186,7 +186,7 @@ public class TapExpandHotelHandler : MonoBehaviour
         int newHotelLevel = ProgressionModel.Instance.currentHotelLevel;
 
         // unlock new guests.
-        GuestStaticData.GetAllNonAlloc( m_GuestList, newHotelLevel, onlyLockedGuests: false );
+        GuestStaticData.GetAllNonAlloc( m_GuestList, newHotelLevel, accumulateFloor: false );
         for(int i=0, imax=m_GuestList.Count; i<imax; ++i )
         {
             var newGuest = m_GuestList[i];

@@ -144,7 +144,7 @@ public class TutorialGameActions : MonoBehaviour
 		Instance.handPointerUI.ShowForWorldTarget(worldTarget, offset, flip, hideFinger);
 	}
 
-	public static void ShowHandPointerUI(RectTransform target, Vector2 offset, FlipDir flip, bool hideFinger)
+	public static void ShowHandPointerUI(RectTransform target, Vector2 offset, FlipDir flip = FlipDir.Auto, bool hideFinger = false)
 	{
 		if(null == Instance || null == Instance.handPointerUI)
 		{
@@ -153,7 +153,7 @@ public class TutorialGameActions : MonoBehaviour
 		Instance.handPointerUI.Show(target, offset, flip, hideFinger);
 	}
 
-	public static void HideHandPointerUI(bool instant)
+	public static void HideHandPointerUI(bool instant = false)
 	{
 		if(null == Instance || null == Instance.handPointerUI)
 		{
@@ -171,7 +171,7 @@ public class TutorialGameActions : MonoBehaviour
 		Instance.handPointer.Show(target, offset);
 	}
 
-	public static void HideHandPointer(bool instant)
+	public static void HideHandPointer(bool instant = false)
 	{
 		if(null == Instance || null == Instance.handPointer)
 		{

@@ -378,7 +378,7 @@ public class UnlockRoomManager : MonoBehaviour
 	{
         if (popup != null && null != PopUpController.Instance)
         {
-			PopUpController.Instance.ShowPopup(popup: popup, addToQueue: true, displayOverlay: false, hideHUDOnAdd: false, forceInstantiate: true);
+			PopUpController.Instance.ShowPopup(popup, false);
 			unlockPopupManager = PopUpController.Instance.ActivePopup.GetComponent<UnlockPopupManager>();
 			if (null != unlockPopupManager.localCloseButton)
 			{
@@ -894,7 +894,10 @@ public class UnlockRoomManager : MonoBehaviour
         UNLOCKABLE,
         UNLOCKING,
         READY_TO_UNLOCK,
-        UNLOCKED
+        UNLOCKED,
+        // Set by nothing here: INITIAL is a room not yet initialised, LOCKED a mill slot still locked.
+        INITIAL,
+        LOCKED
     }
 
     private static List<UnlockRoomManager> s_UnlockRoomManagers = new List<UnlockRoomManager>();

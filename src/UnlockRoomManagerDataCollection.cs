@@ -38,7 +38,7 @@ public class UnlockRoomManagerDataCollection
 				UnlockRoomManagerData data = this.proxies[key];
 				// The saved text must match an UnlockState name, otherwise Enum.Parse throws.
 				var parsedState = (UnlockRoomManager.UnlockState) Enum.Parse(typeof(UnlockRoomManager.UnlockState), data.currentState);
-				manager.SetState(parsedState, forcedCompletion:false, showIconAfter:false);
+				manager.SetState(parsedState, false, false);
 			}
 		}
 	}

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.LayerMask: a fixed layer table. Unity's built-in layers, then the project's layers
-// under the names the game looks up (StringConsts.Layers must use these names).
+// under the names the game looks up (literals in the code and StringConsts.Layers).
 using System;
 
 namespace UnityEngine
@@ -9,7 +9,7 @@ namespace UnityEngine
 		static readonly string[] s_Layers =
 		{
 			"Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null,
-			"wall", "kitchen", "room_wall", "room_floor", "room_ceiling", "room_door", "room_wall_outer",
+			"wall", "Kitchen", "RoomWall", "RoomFloor", "RoomCeiling", "RoomDoor", "RoomWallOuter",
 			"basement_slot", "deco_grid", "deco_wall", "deco_carpet", "deco_ceil", "prop_box",
 		};
 

@@ -15,7 +15,6 @@ namespace UnityEngine
 		public static float Sin(float f) => (float)Math.Sin(f);
 		public static float Cos(float f) => (float)Math.Cos(f);
 		public static float Tan(float f) => (float)Math.Tan(f);
-		public static float Sqrt(float f) => (float)Math.Sqrt(f);
 		public static float Log10(float f) => (float)Math.Log10(f);
 
 		public static float Ceil(float f) => (float)Math.Ceiling(f);

@@ -1,0 +1,16 @@
+namespace Notifications
+{
+	/// <summary>
+	/// Small icons the Android notification plugin ships; the lower-cased name names the drawable
+	/// ("anp_" + name).
+	/// </summary>
+	public enum NotificationIcon
+	{
+		Bell,
+		Clock,
+		Event,
+		Heart,
+		Message,
+		Star,
+	}
+}

@@ -1,0 +1,2 @@
+// The tutorial files import this namespace and take nothing from it.
+namespace WelnoBex { }
