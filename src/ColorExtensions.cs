@@ -21,6 +21,12 @@ public static class ColorExtensions
 		return includeAlpha ? hex + ToByte(color.a).ToString("X2") : hex;
 	}
 
+	/// <summary> The same colour with another alpha. </summary>
+	public static Color WithAlpha(this Color color, float alpha)
+	{
+		return new Color(color.r, color.g, color.b, alpha);
+	}
+
 	static float ParseByte(string hex, int index)
 	{
 		return byte.Parse(hex.Substring(index, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture);

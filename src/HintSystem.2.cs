@@ -91,7 +91,7 @@ public class HintSystem
 		HintInvalidated = delegate { };
 	}
  
-	[StaticInit( 200 )]
+	[StaticInit( 300 )]
 	public static void StaticInit()
 	{
 		Blackboard = new Context();

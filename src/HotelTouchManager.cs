@@ -551,6 +551,27 @@ public class HotelTouchManager : MonoBehaviour, TouchManager
                             });
 	}
 
+	/// <summary>
+	/// Pans to the target at the current zoom after delay seconds. A pan that follows a dismissed
+	/// popup leaves the HUD to the popup flow that asked for it, so the view is not reset when the
+	/// pan completes.
+	/// </summary>
+	public void PanCameraToTarget(Transform targetTransform, bool isPopUpDismiss, float delay, ViewMode currentViewMode)
+	{
+		if(0f < delay)
+		{
+			StartCoroutine(PanCameraToTargetAfterDelay(targetTransform, isPopUpDismiss, delay, currentViewMode));
+			return;
+		}
+		PanCameraToTarget(targetTransform, false, 0f, !isPopUpDismiss, currentViewMode);
+	}
+
+	private System.Collections.IEnumerator PanCameraToTargetAfterDelay(Transform targetTransform, bool isPopUpDismiss, float delay, ViewMode currentViewMode)
+	{
+		yield return new WaitForSeconds(delay);
+		PanCameraToTarget(targetTransform, isPopUpDismiss, 0f, currentViewMode);
+	}
+
 	public void Reset()
 	{
 		CurrentViewMode = ViewMode.HOTEL;

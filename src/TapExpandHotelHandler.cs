@@ -263,7 +263,7 @@ public class TapExpandHotelHandler : MonoBehaviour
             return;
         }
         var newResource = PopUpController.Instance.ShowPopup<SpecialGachaWindow>(
-            resource.gameObject, isFullScreen: false, onClosePreviousPanel: false, autoQueueDisable: true
+            resource.gameObject
         );
 
         // Uses whatever the shared guest list currently holds.

@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public class TextManager
 {
-	public const string TEXT_TABLE = "CSV/text_copy_en";
+	private const string TEXT_TABLE = "CSV/text_copy_en";
 
 	private static TextManager s_Instance;
 

@@ -39,7 +39,7 @@ public class TimerManager
 		s_Instance = null;
 	}
 
-	public void Register(PersistentTimer timer)
+	internal void Register(PersistentTimer timer)
 	{
 		if (!m_Timers.Contains(timer))
 		{
@@ -47,7 +47,7 @@ public class TimerManager
 		}
 	}
 
-	public void Unregister(PersistentTimer timer)
+	internal void Unregister(PersistentTimer timer)
 	{
 		m_Timers.Remove(timer);
 	}
