@@ -52,6 +52,18 @@ public class SdkTests : IDisposable
 	}
 
 	[Fact]
+	public void GameTrackerEventLandsInAnalyticsLogWithItsId()
+	{
+		m_Sdk.Initialize(new List<InitParameter>());
+
+		GameTracker.TrackSettings(4, 1);
+
+		string line = File.ReadAllLines(Path.Combine(m_DataFolder, "analytics.log")).Last();
+		Assert.StartsWith((int)GameTracker.EventID.Settigns + " [0,\"" + ValleMex.ValleMex.GetInstallId() + "\",", line);
+		Assert.EndsWith(",4,1]", line);
+	}
+
+	[Fact]
 	public void PurchaseIsAnsweredNotPaid()
 	{
 		m_Sdk.Initialize(new List<InitParameter>());
