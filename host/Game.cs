@@ -58,7 +58,20 @@ namespace Host
 			}
 		}
 
-		public static void Wait(float seconds) => Tick((int)Math.Ceiling(seconds * 60f - 0.001f));
+		/// <summary>Runs the frames of that many seconds at the engine's pace, 60 a second of wall time, so that the
+		/// game's timers, which keep the real clock across saves, see the same time pass as the simulated clock.</summary>
+		public static void Wait(float seconds)
+		{
+			var clock = System.Diagnostics.Stopwatch.StartNew();
+			int frames = (int)Math.Ceiling(seconds * 60f - 0.001f);
+			for (int i = 1; i <= frames && !Engine.HasQuit; i++)
+			{
+				Tick(1);
+				int ahead = (int)(i * 1000L / 60 - clock.ElapsedMilliseconds);
+				if (ahead > 0)
+					System.Threading.Thread.Sleep(ahead);
+			}
+		}
 
 		/// <summary>One input command (see the README): click, tap, drag, wait, pause, resume, quit. False once the game has quit.</summary>
 		public static bool Run(string command)

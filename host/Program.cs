@@ -40,8 +40,7 @@ namespace Host
 
 		static void RunFor(float seconds)
 		{
-			while (!Engine.HasQuit && Time.realtimeSinceStartup < seconds)
-				Game.Tick(1);
+			Game.Wait(seconds - Time.realtimeSinceStartup);
 		}
 	}
 }
