@@ -2,6 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using King.Core.Json;
 using King.Core.Future;
 using UnityEngine;
 using ValleMex;
@@ -109,6 +114,61 @@ public class SdkTests : IDisposable
 
 		Assert.Equal((int)ValleMexRpc.RpcErrorCode.Error, errorCode);
 		Assert.True(File.Exists(reportPath));
+	}
+
+	[Fact]
+	public void LoggedExceptionSavesACrashReportAndQuits()
+	{
+		m_Sdk.Initialize(new List<InitParameter>());
+
+		Debug.LogException(new InvalidOperationException("boom"));
+
+		string report = File.ReadAllText(Path.Combine(m_DataFolder, "CrashReport.json"));
+		Assert.Contains("boom", JsonMapper.ToObject<CrashReportData>(report).InternalMessage);
+		Assert.True(Engine.HasQuit);
+	}
+
+	[Fact]
+	public void GameRpcSettlesFromTheServersReplyAndStaysPendingWhenNothingListens()
+	{
+		var probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+		probe.Stop();
+		var server = new HttpListener();
+		server.Prefixes.Add(url);
+		server.Start();
+		GameRpc.gameServerUrl = url + "jsonrpc";
+		GameRpc.jwt = "token";
+		int sum = 0;
+
+		GameRpc.JsonRPC<int>("add", 2, 3).Done += value => sum = value;
+		HttpListenerContext call = server.GetContext();
+		string body = new StreamReader(call.Request.InputStream).ReadToEnd();
+		byte[] reply = Encoding.UTF8.GetBytes("{\"jsonrpc\":\"2.0\",\"id\":\"0\",\"result\":5}");
+		call.Response.OutputStream.Write(reply, 0, reply.Length);
+		call.Response.Close();
+		for (int i = 0; i < 500 && sum == 0; i++, Thread.Sleep(10))
+		{
+			GameRpc.Update();
+		}
+		server.Stop();
+
+		Assert.Equal(5, sum);
+		Assert.Contains("\"method\": \"add\"", body);
+		Assert.Equal("Bearer token", call.Request.Headers["Authorization"]);
+
+		// GameRpc.Update drops a request that ends without a body: no reply, no rejection, no timeout.
+		bool settled = false;
+		var unanswered = GameRpc.JsonRPC<int>("add", 1, 1);
+		unanswered.Done += value => settled = true;
+		unanswered.Error += (code, message, data) => settled = true;
+		for (int i = 0; i < 50; i++, Thread.Sleep(10))
+		{
+			GameRpc.Update();
+		}
+		Engine.Advance(TypeIndexedSharedPromiseContainer<int>.DefaultTimeoutInSeconds + 1f);
+		Assert.False(settled);
 	}
 
 	[Fact]
