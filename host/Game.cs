@@ -73,7 +73,7 @@ namespace Host
 			}
 		}
 
-		/// <summary>One input command (see the README): click, tap, drag, wait, pause, resume, quit. False once the game has quit.</summary>
+		/// <summary>One input command (see the README): click, hold, tap, pinch, drag, where, wait, pause, resume, quit. False once the game has quit.</summary>
 		public static bool Run(string command)
 		{
 			string[] words = command.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
@@ -87,8 +87,17 @@ namespace Host
 					case "click" when words.Length >= 2:
 						Click(words[1], words.Length > 2 ? words[2] : null, words.Skip(3).ToArray());
 						break;
+					case "hold" when words.Length == 3:
+						Hold(words[1], float.Parse(words[2], CultureInfo.InvariantCulture));
+						break;
 					case "tap" when words.Length == 2:
 						Tap(words[1]);
+						break;
+					case "pinch" when words.Length == 3:
+						Pinch(words[1], float.Parse(words[2], CultureInfo.InvariantCulture));
+						break;
+					case "where" when words.Length >= 2:
+						Where(string.Join(" ", words.Skip(1)));
 						break;
 					case "drag" when words.Length == 3:
 						Drag(words[1], words[2]);
@@ -108,7 +117,7 @@ namespace Host
 						Engine.Quit();
 						break;
 					default:
-						Console.WriteLine("[host] unknown command; commands: click NAME [METHOD [ARG...]], tap NAME, drag NAME NAME, wait SECONDS, pause, resume, quit");
+						Console.WriteLine("[host] unknown command; commands: click NAME [METHOD [ARG...]], hold NAME SECONDS, tap NAME, pinch NAME SCALE, drag NAME NAME, where NAME, wait SECONDS, pause, resume, quit");
 						break;
 				}
 			}
@@ -141,6 +150,21 @@ namespace Host
 						Console.WriteLine("[host] " + name + " takes no clicks");
 				}
 			}
+			Tick(1);
+		}
+
+		/// <summary>A finger held on a UI control: its pointer-down handlers, the frames of that many seconds, its
+		/// pointer-up handlers (a tooltip's hold).</summary>
+		static void Hold(string name, float seconds)
+		{
+			GameObject go = Wire.Find(name);
+			if (go == null)
+				return;
+			var data = Pointer(go);
+			if (!ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler))
+				Console.WriteLine("[host] " + name + " takes no presses");
+			Wait(seconds);
+			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler);
 			Tick(1);
 		}
 
@@ -197,7 +221,9 @@ namespace Host
 		{
 			Collider collider = ColliderOf(go);
 			Vector3 world = collider != null ? collider.bounds.center : go.transform.position;
-			Camera camera = Camera.main;
+			// The view the player sees: the room zoom camera while it is on (it draws over the hotel's), else the main one.
+			GameObject zoom = GameObject.Find("RoomZoomCamera");
+			Camera camera = zoom != null && zoom.GetComponent<Camera>() is Camera zoomed && zoomed.enabled ? zoomed : Camera.main;
 			if (camera == null)
 				return new Vector2(UnityEngine.Screen.width * 0.5f, UnityEngine.Screen.height * 0.5f);
 			Vector3 screen = camera.WorldToScreenPoint(world);
@@ -223,8 +249,33 @@ namespace Host
 			Physics.PointedCollider = null;
 		}
 
+		/// <summary>Two fingers on either side of the object's screen position move apart (SCALE above 1) or together
+		/// until their distance is SCALE times what it was.</summary>
+		static void Pinch(string name, float scale)
+		{
+			GameObject go = Wire.Find(name);
+			if (go == null)
+				return;
+			Vector2 centre = ScreenPoint(go), half = new Vector2(50f, 0f);
+			LeanTouch.SimulateDrag(centre - half, centre - half * scale, DragFrames);
+			LeanTouch.SimulateDrag(centre + half, centre + half * scale, DragFrames);
+			for (int i = 0; i < DragFrames + 30 && LeanTouch.IsSimulating; i++)
+				Tick(1);
+			Tick(1);
+		}
+
+		/// <summary>Prints the object's world position (a name may hold spaces: "where Main Camera").</summary>
+		static void Where(string name)
+		{
+			GameObject go = Wire.Find(name);
+			if (go != null)
+				Console.WriteLine("[host] " + name + " at " + string.Format(CultureInfo.InvariantCulture, "({0:0.##}, {1:0.##}, {2:0.##})",
+					go.transform.position.x, go.transform.position.y, go.transform.position.z));
+		}
+
 		/// <summary>A UI drag (begin, drag, end handlers) when the first object takes one, else a finger drag; the
-		/// pointer is over the first object, then over the second for the second half of the drag.</summary>
+		/// pointer is over the first object, then over the second for the second half of the drag. A UI drag into the
+		/// world is a finger drag as well.</summary>
 		static void Drag(string from, string to)
 		{
 			GameObject a = Wire.Find(from), b = Wire.Find(to);
@@ -235,6 +286,10 @@ namespace Host
 			if (a.GetComponents<Component>().Any(c => c is IBeginDragHandler || c is IDragHandler))
 			{
 				var data = Pointer(a);
+				// Into the world (an object without a RectTransform), the same touch is a finger that Lean Touch
+				// sees too: over the UI for the first half, over the world for the second.
+				if (!(b.transform is RectTransform))
+					LeanTouch.SimulateDrag(pa, pb, DragFrames, DragFrames / 2 + 1);
 				ExecuteEvents.Execute(a, data, ExecuteEvents.pointerDownHandler);
 				ExecuteEvents.Execute(a, data, ExecuteEvents.beginDragHandler);
 				Tick(1);

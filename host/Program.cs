@@ -18,14 +18,14 @@ namespace Host
 					seconds = float.Parse(args[++i], CultureInfo.InvariantCulture);
 				else
 				{
-					Console.Error.WriteLine("usage: Host [--seconds N]   (commands on stdin: click NAME [METHOD [ARG...]], tap NAME, drag NAME NAME, wait SECONDS, pause, resume, quit)");
+					Console.Error.WriteLine("usage: Host [--seconds N]   (commands on stdin: click NAME [METHOD [ARG...]], hold NAME SECONDS, tap NAME, pinch NAME SCALE, drag NAME NAME, where NAME, wait SECONDS, pause, resume, quit)");
 					return 2;
 				}
 			}
 
 			bool started = Game.Boot();
 			if (!Console.IsInputRedirected)
-				Console.WriteLine("[host] commands: click NAME [METHOD [ARG...]], tap NAME, drag NAME NAME, wait SECONDS, pause, resume, quit");
+				Console.WriteLine("[host] commands: click NAME [METHOD [ARG...]], hold NAME SECONDS, tap NAME, pinch NAME SCALE, drag NAME NAME, where NAME, wait SECONDS, pause, resume, quit");
 			string line = Engine.HasQuit ? null : Console.ReadLine();
 			if (line == null)
 				RunFor(seconds);

@@ -12,7 +12,7 @@ using static Host.Wire;
 
 namespace Host
 {
-	static class Scenes
+	static partial class Scenes
 	{
 		public const string Boot = "Boot";
 		public const string Hotel = "Hotel";
@@ -73,6 +73,49 @@ namespace Host
 			Component loading = loadingPrefab != null ? Comp(loadingPrefab, "LoadingUI") : null;
 			if (loading != null && Get(loading, "m_LoadingSprites") is System.Collections.IList { Count: 0 } sprites)
 				sprites.Add(Resources.Load<Sprite>("loading_image"));
+			RoomStructures();
+		}
+
+		/// <summary>The room structure prefabs (RoomMeshController's room_structure1..5): the three walls the
+		/// painting manager takes (right, left, back) and the room's collider.</summary>
+		static void RoomStructures()
+		{
+			for (int i = 1; i <= 5; i++)
+			{
+				GameObject prefab = Prefab("RoomPieceRefs", "room_structure" + i);
+				Component refs = prefab != null ? Comp(prefab, "RoomPieceRefs") : null;
+				if (refs == null || Get(refs, "m_WallRenderers") is Array { Length: > 0 })
+					continue;
+				var walls = new List<MeshRenderer>();
+				for (int w = 0; w < 3; w++)
+				{
+					GameObject wall = AssetChild(prefab, "Wall" + w);
+					wall.layer = LayerMask.NameToLayer("RoomWall");
+					walls.Add(Add<MeshRenderer>(wall));
+				}
+				Set(refs, "m_WallRenderers", walls);
+				var collider = Add<BoxCollider>(AssetChild(prefab, "RoomCollider"));
+				collider.size = new Vector3(5f, 3.5f, 3f);
+				collider.center = new Vector3(0f, 1.75f, 0f);
+				Set(refs, "m_RoomCollider", collider);
+			}
+
+			// A room's overview panel (RoomOverviewController's OverViewUI): its style meter's five stars, each a
+			// fill image inside a frame image, and the four radial style bars.
+			GameObject overview = Prefab("OverviewRoomUI", "OverViewUI");
+			Component meter = overview != null ? Get(Comp(overview, "OverviewRoomUI"), "m_StyleMeterController") as Component : null;
+			if (meter != null && Get(meter, "m_StarProgressBars") is Array stars && stars.Length > 0 && stars.GetValue(0) == null)
+			{
+				var fills = new List<UnityEngine.UI.Image>();
+				for (int s = 0; s < stars.Length; s++)
+				{
+					GameObject frame = AssetChild(meter.gameObject, "Star" + s);
+					Add<UnityEngine.UI.Image>(frame);
+					fills.Add(Add<UnityEngine.UI.Image>(AssetChild(frame, "Fill")));
+				}
+				Set(meter, "m_StarProgressBars", fills);
+				Fill(meter);
+			}
 		}
 
 		static List<GameObject> BuildBoot()
@@ -197,11 +240,13 @@ namespace Host
 				levels.Add(levelController);
 			}
 			Set(hotelManager, "m_LevelControllers", levels);
+			RoofClips(levels, hotelManager);
 			roots.Add(Obj("mist_cover_01", null, 0f, 2 * FloorHeight, -2f));
 			roots.Add(Obj("mist_cover_02", null, 0f, 3 * FloorHeight, -2f));
 
 			// Tappable world objects: the expand icon over the hotel and the wishing well beside it.
-			GameObject expandHandler = Obj("TapExpandHotelHandler");
+			// The handler sits under the hotel: it finds the HotelManager with GetComponentInParent.
+			GameObject expandHandler = Obj("TapExpandHotelHandler", hotel.transform);
 			Component expand = One(expandHandler, "TapExpandHotelHandler");
 			GameObject well = Obj("WishingWell", null, -14f, 0f, 0f);
 			Component wishingWell = One(well, "WishingWellController");
@@ -212,9 +257,10 @@ namespace Host
 			Tappable(well, _ => Call(wishingWell, "ShowPopup", wishingWellUI));
 			GameObject expandIcon = Obj("ExpandIcon", null, 0f, 2 * FloorHeight, -1f);
 			Tappable(expandIcon, go => Call(expand, "HandleExpandIcon_OnTapped", go));
+			HotelPopups();
 			Fill(expand);
 			Fill(wishingWell);
-			roots.AddRange(new[] { expandHandler, well, expandIcon });
+			roots.AddRange(new[] { well, expandIcon });
 
 			// The basement: the village house and the slots mills are built on.
 			GameObject basement = Obj("Basement", null, 0f, -FloorHeight, 0f);
@@ -255,6 +301,10 @@ namespace Host
 			Add<SpriteRenderer>(Obj("itemheld", bellhop.transform, 0f, 1f, 0f));
 			Set(bellhopController, "itemheld", bellhop.transform.Find("itemheld").GetComponent<SpriteRenderer>());
 
+			GuestPrefabs();
+			ProgressionPrefabs();
+			MillPrefabs();
+
 			// The guest queue in front of the hotel.
 			GameObject telegrams = Obj("TelegramController");
 			roots.Add(telegrams);
@@ -286,6 +336,7 @@ namespace Host
 			Component overlay = RoomServiceOverlay(canvas.transform);
 			Set(overlay, "bellhopController", bellhopController);
 			Set(roomService, "m_RoomServerOverlayController", overlay);
+			OrderViews(roomService, overlay, canvas.transform);
 			Component decoInventory = One(Obj("DecoInventoryManager", canvas.transform), "DecoInventoryManager");
 			Component icons = One(Obj("ResourceIconsManager", canvas.transform), "ResourceIconsManager");
 			Set(icons, "mainCamera", worldCamera);
@@ -310,6 +361,7 @@ namespace Host
 			Component cheats = One(Obj("CheatsManager", canvas.transform), "CheatsManager");
 			GameObject cheatsButton = Obj("CheatsTrigger", canvas.transform);
 			OnClick(cheatsButton, Add(cheatsButton, "CheatsTrigger"), "OnClick");
+			SettingsScene(canvas.transform, cheats);
 
 			GameObject telegramIcon = Get(hud, "telegramButton") as GameObject;
 			Set(telegramController, "TelegramIcon", telegramIcon);
@@ -329,6 +381,8 @@ namespace Host
 			Set(hotelTouch, "m_HudManager", hud);
 			Set(hotelTouch, "minZoom", 15f);
 			Set(hotelTouch, "maxZoom", 70f);
+			// What the room zoom camera draws: a zoomed-in mill or village (Kitchen) and a room's inside.
+			Set(hotelTouch, "m_RoomCameraCullingMask", (LayerMask)LayerMask.GetMask("Kitchen", "RoomWall", "RoomFloor", "RoomCeiling", "RoomDoor", "deco_grid", "deco_wall", "deco_carpet", "deco_ceil", "prop_box"));
 
 			Set(gameLoop, "cheatsManager", cheats);
 			Set(gameLoop, "iconsManager", icons);
@@ -348,10 +402,12 @@ namespace Host
 			foreach (Component c in new[] { gameLoop, hotelTouch, playerData, npcScene, cloudsController, telegramController, bellhopController,
 				roomService, overlay, decoInventory, icons, popups, floatingText, reward, presentation, tutorialActions, cheats, overviewController })
 				Fill(c);
+			MetaScene(hud, cheats);
 			return roots;
 		}
 
-		const int OrderItems = 3;
+		// The overlay holds six item slots: ShowOrderDetails hides the ones past the order's items up to six.
+		const int OrderItems = 6;
 
 		/// <summary>The order overlay: its canvas, a slot per order item (image, tick, amount, tooltip), the order and
 		/// recovery detail groups, and the bonus bar's slider.</summary>
@@ -414,6 +470,7 @@ namespace Host
 			Component unlock = Add(room, "UnlockRoomManager");
 			Set(unlock, "roomType", "GUEST_ROOM");
 			Set(unlock, "roomLocalId", roomId);
+			GuestRoomUnlock(unlock);
 			Add(room, "PaintingManager");
 			Component controller = Add(room, "RoomController");
 			Component mesh = Add(room, "RoomMeshController");
@@ -428,6 +485,8 @@ namespace Host
 			Set(overview, "m_RoomCollider", collider);
 			Add(Obj("CameraAnchor", room.transform, 0f, 1.75f, 0f), "CameraConfiguration");
 			Set(icon, "m_IconAnchorTransform", Obj("IconAnchor", room.transform, 0f, 3.5f, 0f).transform);
+			// The check-in icon over a room that suits the telegram being read.
+			Set(Add(room, "RoomIconController"), "m_IconAnchorTransform", Obj("CheckInIconAnchor", room.transform, 0f, 3f, 0f).transform);
 			foreach (Component c in new[] { unlock, mesh, grid, touch, icon, controller })
 				Fill(c);
 			return controller;
@@ -441,6 +500,7 @@ namespace Host
 			Component unlock = Add(house, "UnlockRoomManager");
 			Set(unlock, "roomType", "VILLAGE_HOUSE");
 			Set(unlock, "roomLocalId", 1);
+			VillageHouse(house, unlock);
 			var collider = Add<BoxCollider>(house);
 			collider.size = new Vector3(4f, 3f, 3f);
 			Component village = Add(house, "VillageManager");
@@ -466,6 +526,7 @@ namespace Host
 			if (queue == null || Comp(view, "MillStationTouchManager") != null)
 				return;
 			Add<Canvas>(view);
+			Add<Animator>(view); // the concierge's animation, played when the camera arrives
 			var pages = new List<Component>();
 			int slotIndex = 0;
 			for (int p = 1; p <= VillagePages; p++)
@@ -508,13 +569,20 @@ namespace Host
 
 			Component station = Add(view, "MillStationTouchManager");
 			Set(station, "m_ParentVillageManager", village);
+			// The recipe menu, shown while the station is open; a recipe dragged over the book's slots finds them
+			// through the view's raycaster.
+			GameObject ui = AssetChild(view, "UI");
+			ui.SetActive(false);
+			Set(station, "m_UI", ui);
+			var raycaster = Add<UnityEngine.UI.GraphicRaycaster>(view);
 			var recipes = new List<Component>();
 			for (int i = 0; i < MenuItems; i++) // a page of 11 recipes and the page button
 			{
-				GameObject holder = AssetChild(view, "Recipe" + i);
+				GameObject holder = AssetChild(ui, "Recipe" + i);
 				Add<UnityEngine.UI.Image>(holder);
 				GameObject item = AssetChild(holder, "RecipeItem");
 				Component recipe = Add(item, "MillSlotMenuItem");
+				Set(recipe, "m_TargetRaycaster", raycaster);
 				Fill(recipe);
 				recipes.Add(recipe);
 			}
@@ -556,7 +624,7 @@ namespace Host
 			Add<UnityEngine.UI.Image>(telegram);
 			OnClick(telegram, () =>
 			{
-				Call(Comp(GameObject.Find("TelegramController"), "TelegramController"), "HandleClick", Prefab("TelegramPopupController", "TelegramPopup"));
+				Call(Comp(GameObject.Find("TelegramController"), "TelegramController"), "HandleClick", TelegramPopupPrefab());
 			});
 			GameObject build = Element("buildMillsButton", "HUDBuildMillsButton");
 			OnClick(build, hud, "ShowBuildMillsMenu");
@@ -569,6 +637,7 @@ namespace Host
 
 			GameObject buildMenu = Obj("buildMillsMenu", root.transform);
 			Add<UnityEngine.UI.ScrollRect>(Obj("ScrollRect", buildMenu.transform));
+			Add(buildMenu, "BuildMillsTouchManager");
 			Set(hud, "buildMillsMenu", One(buildMenu, "BuildMillsMenuWidget"));
 			Fill(Comp(buildMenu, "BuildMillsMenuWidget"));
 			Fill(hud);

@@ -140,21 +140,46 @@ namespace Host
 						Type element = f.FieldType.GetElementType();
 						for (int i = 0; i < array.Length; i++)
 						{
-							if (array.GetValue(i) != null || !(element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element) && !element.IsAbstract))
-								continue;
-							GameObject child = Get(part.gameObject, "m_IsAsset") is true ? AssetChild(part.gameObject, f.Name + i) : Obj(f.Name + i, part.transform);
-							if (element == typeof(GameObject))
-								array.SetValue(child, i);
-							else
+							if (Record(element))
 							{
-								Component made = Add(child, element.FullName);
-								Engine.FillPlainView(made);
-								array.SetValue(made, i);
+								array.SetValue(FillRecord(part.gameObject, f.Name + i, array.GetValue(i) ?? Activator.CreateInstance(element, true)), i);
+								continue;
 							}
+							if (array.GetValue(i) != null || !IsReference(element))
+								continue;
+							array.SetValue(View(part.gameObject, f.Name + i, element), i);
 						}
 					}
 				}
 			}
+		}
+
+		static bool IsReference(Type type) => type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && !type.IsAbstract;
+
+		/// <summary>A serializable struct or class of the game's (an element of a prefab's array: a row of references).</summary>
+		static bool Record(Type type) => type.Assembly == s_Game && !typeof(UnityEngine.Object).IsAssignableFrom(type) && !type.IsEnum
+			&& type.IsDefined(typeof(SerializableAttribute), false);
+
+		/// <summary>A fresh child of the owner (an asset child under a prefab) with a plain-view component of the type.</summary>
+		static UnityEngine.Object View(GameObject owner, string name, Type type)
+		{
+			GameObject child = Get(owner, "m_IsAsset") is true ? AssetChild(owner, name) : Obj(name, owner.transform);
+			if (type == typeof(GameObject))
+				return child;
+			Component made = Add(child, type.FullName);
+			Engine.FillPlainView(made);
+			return made;
+		}
+
+		/// <summary>The record's empty references, each a child of its own, as the prefab holds them.</summary>
+		static object FillRecord(GameObject owner, string name, object record)
+		{
+			foreach (FieldInfo f in record.GetType().GetFields(InstanceFields))
+			{
+				if (IsReference(f.FieldType) && f.GetValue(record) == null)
+					f.SetValue(record, View(owner, name + "." + f.Name, f.FieldType));
+			}
+			return record;
 		}
 
 		/// <summary>A prefab: the plain-view asset of a component type (Resources.Load of that type).</summary>

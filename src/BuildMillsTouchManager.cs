@@ -12,6 +12,16 @@ public class BuildMillsTouchManager : AbstractTouchManager
 
 	private Lean.LeanFinger m_Finger;
 
+	/// <summary>
+	/// Owns the gestures only while the menu is shown: once it has closed, the camera's return to the
+	/// hotel hands them back to the hotel (HotelTouchManager switches only from an inactive manager).
+	/// </summary>
+	public override bool IsActive()
+	{
+		BuildMillsMenuWidget menu = GetComponent<BuildMillsMenuWidget>();
+		return base.IsActive() && (null == menu || menu.show);
+	}
+
 	public override void StopHandlingTouches()
 	{
 		base.StopHandlingTouches();

@@ -45,6 +45,17 @@ public class CharacterNavigation : MonoBehaviour
         return NavigateTo(waypoint, roundTrip);
     }
 
+    // Guests get this component in code (TelegramController), so no inspector speed: they walk at this one.
+    const int GuestWalkSpeed = 4;
+
+    /// <summary>
+    /// The guests' walks (TelegramController): from the given start to the waypoint, one way.
+    /// </summary>
+    public float NavigateTo(Waypoint waypoint, Waypoint start)
+    {
+        return NavigateTo(waypoint, start, speed > 0 ? speed : GuestWalkSpeed, false);
+    }
+
     /// <summary>
     /// Appends to any queued destinations rather than replacing them, so a new call extends the
     /// current walk. If no path is found nothing is queued, and the returned time covers only what

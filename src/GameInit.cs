@@ -110,7 +110,7 @@ public class GameInit : MonoBehaviour
             return;
         }
 
-        SceneManager.sceneLoaded -= OnSceneLoaded;
+        // Stays subscribed: the cheats' LoadScene("Hotel") reload needs its new scene controller started too.
         StartSceneController(scene);
     }
 

@@ -78,6 +78,8 @@ namespace Lean
 			internal LeanFinger finger;
 			internal readonly Queue<Vector2> positions = new Queue<Vector2>();
 			internal bool overGui;
+			internal int overGuiPoints = int.MaxValue;   // points played over the UI while overGui is set
+			internal int played;
 		}
 
 		static readonly List<ScriptedTouch> s_Touches = new List<ScriptedTouch>();
@@ -108,6 +110,15 @@ namespace Lean
 				path[i] = new Vector2(from.x + (to.x - from.x) * t, from.y + (to.y - from.y) * t);
 			}
 			Simulate(path, overGui);
+		}
+
+		/// <summary>Stand-in only: as SimulateDrag, the finger over a UI element for the path's first overGuiPoints
+		/// points (the press included) and over the world after them, as a drag from a UI control into the scene.</summary>
+		public static void SimulateDrag(Vector2 from, Vector2 to, int frames, int overGuiPoints)
+		{
+			SimulateDrag(from, to, frames, true);
+			ScriptedTouch touch = s_Touches[s_Touches.Count - 1];
+			touch.overGuiPoints = overGuiPoints;
 		}
 
 		/// <summary>Stand-in only: whether simulated input is still being played.</summary>
@@ -249,7 +260,7 @@ namespace Lean
 				Fingers.Add(f);
 			}
 			else f.Age += dt;
-			f.OverGui = touch.overGui;
+			f.OverGui = touch.overGui && touch.played++ < touch.overGuiPoints;
 			f.LastSet = f.Set;
 			f.Set = true;
 			f.LastScreenPosition = f.ScreenPosition;

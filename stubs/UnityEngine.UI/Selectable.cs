@@ -33,15 +33,16 @@ namespace UnityEngine.UI
 			set { m_Transition = value; }
 		}
 
+		// Unset, it is the graphic on the same object, as the editor sets it when the component is added (before any Awake).
 		public Graphic targetGraphic
 		{
-			get { return m_TargetGraphic; }
+			get { return m_TargetGraphic != null ? m_TargetGraphic : (m_TargetGraphic = GetComponent<Graphic>()); }
 			set { m_TargetGraphic = value; }
 		}
 
 		public Image image
 		{
-			get { return m_TargetGraphic as Image; }
+			get { return targetGraphic as Image; }
 			set { m_TargetGraphic = value; }
 		}
 

@@ -2,7 +2,7 @@
 // active flags, transforms, every component); then each copy gets its original's serialized data, as Unity copies
 // it: for game scripts the public and [SerializeField] fields of serializable types, for the engine stand-ins' own
 // components every field but delegates and [NonSerialized] ones. References to objects inside the copied tree point
-// at the copies, others stay shared; arrays, lists and [Serializable] class instances are copied. Awake/OnEnable run
+// at the copies, others stay shared; arrays, lists and [Serializable] class and struct instances are copied. Awake/OnEnable run
 // for the copies once the copy is complete.
 using System;
 using System.Collections;
@@ -146,6 +146,13 @@ namespace UnityEngine
 					return arr;
 			}
 			Type type = value.GetType();
+			if (type.IsValueType && IsSerializableStruct(type) && depth < 8)
+			{
+				// A game struct's references to the original's parts point at the copy's, as for a class.
+				object copy = RuntimeHelpers.GetObjectValue(value);
+				CopyFields(value, copy, map, depth + 1);
+				return copy;
+			}
 			if (type.IsValueType)
 				return value;
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
@@ -195,6 +202,9 @@ namespace UnityEngine
 			return t.IsPrimitive || t.IsEnum || t == typeof(string) || (t.IsValueType && !t.IsGenericType)
 				|| typeof(Object).IsAssignableFrom(t) || IsSerializableClass(t);
 		}
+
+		static bool IsSerializableStruct(Type t) =>
+			!t.IsPrimitive && !t.IsEnum && t.Assembly != typeof(Object).Assembly && t.IsDefined(typeof(SerializableAttribute), false);
 
 		internal static bool IsSerializableClass(Type t) =>
 			t.IsClass && !t.IsAbstract && !t.IsGenericTypeDefinition && !typeof(Delegate).IsAssignableFrom(t)

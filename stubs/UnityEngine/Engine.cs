@@ -127,6 +127,12 @@ namespace UnityEngine
 				if (mb.m_EnableCalled && mb.m_Started && !mb.m_Destroyed)
 					Send(mb, "LateUpdate");
 			}
+			// The immediate-mode GUI pass (OnGUI), once a frame; the GUI stand-in draws nothing.
+			foreach (MonoBehaviour mb in s_Behaviours.ToArray())
+			{
+				if (mb.m_EnableCalled && mb.m_Started && !mb.m_Destroyed)
+					Send(mb, "OnGUI");
+			}
 
 			s_Phase = Phase.EndOfFrame;
 			Scheduler.Resume(Phase.EndOfFrame);

@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine.Resources. Load(path) gives:
 // - untyped or TextAsset: the file Resources/<path>(.json|.csv|.txt|.bytes|no extension) beside the program, or null;
 // - GameObject: an empty prefab template named after the path's last part;
-// - a component type: a "plain view" prefab template (below);
+// - a component type: the component of the prefab already loaded at that path, if it holds one, else a "plain view"
+//   prefab template (below);
 // - any other asset type (Sprite, Texture2D, Material...): a blank placeholder named after the path's last part.
 // A plain view is the plainest working form of a prefab: a GameObject with the component, whose null serialized
 // references are filled with fresh child objects named after the fields (a GameObject or Transform field gets its
@@ -33,6 +34,15 @@ namespace UnityEngine
 				return null;
 			if (s_Cache.TryGetValue((path, type), out Object cached) && cached)
 				return cached;
+			// One prefab a path: a component type asked for is taken from the prefab already loaded there, if it holds one.
+			if (typeof(Component).IsAssignableFrom(type))
+			{
+				foreach (var pair in s_Cache)
+				{
+					if (pair.Key.Item1 == path && pair.Value is Component held && held && held.gameObject.FindComponent(type) is Component found)
+						return s_Cache[(path, type)] = found;
+				}
+			}
 			Object loaded = Make(path, type);
 			if (loaded != null)
 				s_Cache[(path, type)] = loaded;

@@ -1,0 +1,80 @@
+using System;
+using System.IO;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+// Hotel jobs through the host's start: J9 expanding the hotel (floor 1), J7 unlocking a guest room with coins, J6
+// entering and leaving it, J5 the hotel view's pan and pinch, J10 the overview screen.
+public class JobsHotelTests : IDisposable
+{
+	readonly string m_DataFolder = Path.Combine(Path.GetTempPath(), "jobs-hotel-" + Guid.NewGuid().ToString("N"));
+
+	static readonly string[] BuildFloorOne =
+	{
+		"wait 2", "tap ExpandIcon", "click HotelExpansionPopup(Clone) ClickUpgrade", "wait 2",
+		"click GuestsUnlockedPopup(Clone) StartAnimationSequence",
+	};
+
+	public void Dispose()
+	{
+		if (Directory.Exists(m_DataFolder))
+		{
+			Directory.Delete(m_DataFolder, true);
+		}
+	}
+
+	JObject Save(string id) => JObject.Parse(File.ReadAllText(Path.Combine(m_DataFolder, "SaveGames", "Player", id + ".json")));
+
+	void SetCoins(int coins)
+	{
+		string file = Path.Combine(m_DataFolder, "SaveGames", "Player", "Currency.json");
+		JObject currency = JObject.Parse(File.ReadAllText(file));
+		currency["m_SoftCurrency1"] = coins;
+		File.WriteAllText(file, currency.ToString());
+	}
+
+	string Room1State() => (string)Save("UnlockRoomManager")["proxies"]["GUEST_ROOM1"]["currentState"];
+
+	[Fact]
+	public void ExpandBuildsFloorOneWhoseRoomIsRefusedWithTooFewCoinsAndUnlockedWithEnoughThenEnteredAndLeft()
+	{
+		string first = HostProcess.Run(m_DataFolder, BuildFloorOne[0], BuildFloorOne[1], BuildFloorOne[2], BuildFloorOne[3], BuildFloorOne[4], "pause", "quit");
+		Assert.Contains("EXPAND_HOTEL_POPUP_SHOWN", first);
+		Assert.Equal(1, (int)Save("ProgressionModel")["m_CurrentHotelLevel"]);
+		Assert.Equal("UNLOCKABLE", Room1State());
+		Assert.Contains("\"HotelFloorUnlocked\"", File.ReadAllText(Path.Combine(m_DataFolder, "analytics.log")));
+
+		// Room 1 costs 100 coins.
+		SetCoins(50);
+		string refused = HostProcess.Run(m_DataFolder, "wait 2", "tap Room1", "click UnlockGuestRoomByCashPopup(Clone) CallDelegate", "pause", "quit");
+		Assert.DoesNotContain("ROOM_UNLOCK_STARTED", refused);
+		Assert.Equal("UNLOCKABLE", Room1State());
+		Assert.Equal(50, (int)Save("Currency")["m_SoftCurrency1"]);
+
+		SetCoins(500);
+		string unlocked = HostProcess.Run(m_DataFolder, "wait 2", "tap Room1", "click UnlockGuestRoomByCashPopup(Clone) CallDelegate", "wait 3",
+			"click GuestRoomWindow(Clone) ClickCloseButton", "wait 2", "tap Room1", "wait 2", "pause", "quit");
+		Assert.Contains("GUESTROOM_UNLOCKED", unlocked);
+		Assert.Equal("UNLOCKED", Room1State());
+		Assert.Equal(400, (int)Save("Currency")["m_SoftCurrency1"]);
+		Assert.Equal(1, (int)Save("HotelManager")["proxies"]["1"]["roomLevel"]);
+		// Left through the room window's close, entered again by a tap (EnterRoom 37040, LeaveRoom 37041).
+		Assert.Matches("(?s)37041 .*37040 ", File.ReadAllText(Path.Combine(m_DataFolder, "analytics.log")));
+
+		Assert.DoesNotContain("[Exception]", first + refused + unlocked);
+	}
+
+	[Fact]
+	public void DragPansAndPinchZoomsTheHotelViewAndTheOverviewOpensAndCloses()
+	{
+		string output = HostProcess.Run(m_DataFolder, "wait 2", "drag Lobby WishingWell", "wait 0.5", "where Main Camera", "pinch Lobby 2", "where Main Camera",
+			"click overviewButton", "wait 1", "click OverviewUI OnStyleChangeGuest true", "click OverviewUI CloseButtonClicked", "where OverviewUI", "quit");
+		// The finger moved left over the hotel: the camera follows the other way; then the pinch halves its distance.
+		Assert.Matches(@"Main Camera at \([1-9][0-9.]*, [0-9.]+, -40\)", output);
+		Assert.Matches(@"Main Camera at \([0-9.]+, -?[0-9.]+, -(1[5-9]|2[0-9])(\.[0-9]+)?\)", output);
+		Assert.Contains("OVERVIEW_SCREEN_SHOWN", output);
+		Assert.Contains("OVERVIEW_GUEST_STAY_DURATION_SHOWN", output);
+		Assert.Contains("[host] no active object named OverviewUI", output);
+		Assert.DoesNotContain("[Exception]", output);
+	}
+}
