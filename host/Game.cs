@@ -154,15 +154,30 @@ namespace Host
 		}
 
 		/// <summary>A finger held on a UI control: its pointer-down handlers, the frames of that many seconds, its
-		/// pointer-up handlers (a tooltip's hold).</summary>
+		/// pointer-up handlers (a tooltip's hold). On a world object (one without pointer handlers), a finger held
+		/// still on it: Lean Touch sees it go down, stay and go up, its ray hitting the object's collider.</summary>
 		static void Hold(string name, float seconds)
 		{
 			GameObject go = Wire.Find(name);
 			if (go == null)
 				return;
 			var data = Pointer(go);
-			if (!ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler))
-				Console.WriteLine("[host] " + name + " takes no presses");
+			if (!go.GetComponents<Component>().Any(c => c is IPointerDownHandler))
+			{
+				Collider collider = ColliderOf(go);
+				if (collider == null)
+					Console.WriteLine("[host] " + name + " has no collider: the finger holds nothing");
+				Physics.PointedCollider = collider;
+				Vector2 p = ScreenPoint(go);
+				LeanTouch.SimulateDrag(p, p, Math.Max(1, (int)Math.Ceiling(seconds * 60f - 0.001f)));
+				Wait(seconds);
+				for (int i = 0; i < 30 && LeanTouch.IsSimulating; i++)
+					Tick(1);
+				Tick(1);
+				Physics.PointedCollider = null;
+				return;
+			}
+			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
 			Wait(seconds);
 			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler);
 			Tick(1);

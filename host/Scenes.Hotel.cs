@@ -1,5 +1,5 @@
-// The hotel view's parts as their scene and prefab files hold them: each floor roof's build animation and the room
-// unlock effect's (Animators whose clips end with an animation event: the HotelManager's upgrade animation is done,
+// The hotel view's parts as their scene and prefab files hold them: each floor roof's build animation, the room
+// unlock effect's and the room structures' upgrade effect (Animators whose clips end with an animation event: the HotelManager's upgrade animation is done,
 // the effect is done), the guest rooms' unlock popup and states, and the rows of references the popups' inspectors
 // fill (HotelExpansionPopup's requirement rows, the room window's stars); prefab values are set on the prefab templates themselves so every
 // copy has them.
@@ -33,6 +33,19 @@ namespace Host
 			{
 				Add<Canvas>(window);
 				Clip(Add<Animator>(window), "HandleAnimatorCompleted", playOnEnable: true);
+			}
+
+			// The room structures' upgrade effect: one animator plays the old structure's clip, whose end event hands
+			// over to the new structure's clip, whose end event completes the upgrade.
+			for (int i = 1; i <= 5; i++)
+			{
+				GameObject structure = Prefab("RoomPieceRefs", "room_structure" + i);
+				if (structure == null || Comp(structure, typeof(AnimationClipEvent)) != null || Add(structure, "RoomUpgradeFXController") == null)
+					continue;
+				var animator = Add<Animator>(structure);
+				animator.enabled = false;
+				Clip(animator, "HandlePrevAnimatorCompleted", state: "room_upgrade_source");
+				Clip(animator, "HandleNextAnimatorCompleted", state: "room_upgrade_target");
 			}
 
 			// The room unlock effect: its animator (off until the effect starts) sits beside it; the clip's end
@@ -75,10 +88,11 @@ namespace Host
 
 		/// <summary>The animator plays a clip of ClipLength seconds whose last frame calls the method on the
 		/// receiver (by default, as an animation event does, on the animator's own object), see AnimationClipEvent.</summary>
-		static Animator Clip(Animator animator, string method, Component receiver = null, bool playOnEnable = false)
+		static Animator Clip(Animator animator, string method, Component receiver = null, bool playOnEnable = false, string state = null)
 		{
-			AnimationClipEvent clip = Add<AnimationClipEvent>(animator.gameObject);
+			AnimationClipEvent clip = animator.gameObject.AddComponent<AnimationClipEvent>();
 			clip.playOnEnable = playOnEnable;
+			clip.state = state;
 			clip.animator = animator;
 			clip.method = method;
 			clip.receiver = receiver;
@@ -95,6 +109,8 @@ namespace Host
 		public string method;
 		public Component receiver;
 		public bool playOnEnable;
+		/// <summary>The animator state whose clip this is; null: whatever state plays.</summary>
+		public string state;
 		float m_Time;
 		bool m_WasEnabled;
 
@@ -103,10 +119,10 @@ namespace Host
 			bool enabledNow = animator.isActiveAndEnabled;
 			bool switchedOn = enabledNow && !m_WasEnabled;
 			m_WasEnabled = enabledNow;
-			AnimatorStateInfo state = animator.GetCurrentAnimatorStateInfo(0);
+			AnimatorStateInfo info = animator.GetCurrentAnimatorStateInfo(0);
 			if (switchedOn && playOnEnable)
-				animator.Play(state.shortNameHash, 0, 0f);
-			else if (!enabledNow || state.normalizedTime >= 1f)
+				animator.Play(info.shortNameHash, 0, 0f);
+			else if (!enabledNow || info.normalizedTime >= 1f || state != null && info.shortNameHash != Animator.StringToHash(state))
 			{
 				m_Time = 0f;
 				return;
@@ -115,7 +131,7 @@ namespace Host
 			if (m_Time < Scenes.ClipLength)
 				return;
 			m_Time = 0f;
-			animator.Play(state.shortNameHash, 0, 1f);
+			animator.Play(info.shortNameHash, 0, 1f);
 			foreach (Component c in receiver != null ? new[] { receiver } : animator.GetComponents<Component>())
 			{
 				if (c.GetType().GetMethod(method, System.Type.EmptyTypes) != null)

@@ -1,6 +1,6 @@
-// The hotel scene's parts for the tutorial, hints, cutscenes, gacha and guest book (jobs J33-J38), as the scene and
+// The tutorial scenes, and the hotel scene's parts for the tutorial, hints, cutscenes, gacha and guest book (jobs J33-J38), as the scene and
 // the prefabs hold them: the tutorial backdrop the dialogue actors are overlaid on, the dialogue actor prefabs
-// (character and text panel sliding in, the text, the tap-anywhere and skip controls), the guest book button's fragment badge, the cheats panel's cut scene id.
+// (character and text panel sliding in, the text, the tap-anywhere and skip controls), the guest book button's fragment badge, the guest book's, the wishing well's and the special token draw's cards, the cheats panel's cut scene id.
 using System.Collections.Generic;
 using UnityEngine;
 using static Host.Wire;
@@ -9,6 +9,25 @@ namespace Host
 {
 	static partial class Scenes
 	{
+		/// <summary>A tutorial scene (a row of the tutorials table): its first step, inactive until the hint system
+		/// starts the scene, is a game action (free speed-ups, off) whose next step waits for the expand popup to be
+		/// shown, the sequence's last step. Once loaded the scene hands its first step to the hint system, as the
+		/// scene's own start does.</summary>
+		static List<GameObject> BuildTutorial(string scene)
+		{
+			GameObject root = Obj(scene);
+			GameObject first = Obj("OpenExpandPopup", root.transform, active: false);
+			Component action = Add(first, "TutorialGameAction");
+			Set(action, "type", "FreeSpeedup");
+			Set(action, "boolParam", false);
+			GameObject wait = Obj("WaitExpandPopupShown", root.transform, active: false);
+			Component handler = Add(wait, "TutorialEventHandler");
+			Set(handler, "eventToListenFor", "EXPAND_HOTEL_POPUP_SHOWN");
+			Set(action, "nextEvent", handler);
+			GameType("HintSystem")?.GetMethod("AddTutorialStage")?.Invoke(null, new object[] { scene, first });
+			return new List<GameObject> { root };
+		}
+
 		/// <summary>The HUD's tutorial backdrop: a full-screen image under its BackdropController; the dialogue
 		/// actors are placed beside it.</summary>
 		static void MetaScene(Component hud, Component cheats)
@@ -22,24 +41,92 @@ namespace Host
 				&& count.transform.parent == guestBook.transform)
 				count.transform.SetParent(Obj("BadgeFragment", guestBook.transform).transform, false);
 
-			GuestBookGuestWidgetPrefab();
+			GuestBookPrefabs();
+			GachaPrefabs();
 
 			// The cheats panel's cut scene id field (the text PlayCutScene reads), holding the first cut scene's id.
 			if (Get(cheats, "panel") is GameObject panel)
 				Add<UnityEngine.UI.Text>(Obj("CutSceneId", panel.transform)).text = "1";
 		}
 
-		/// <summary>The guest book's guest card (Resources GuestBookGuestWidget): its fragment count sits in a badge and
-		/// its style icon in a frame, each shown or hidden whole.</summary>
-		static void GuestBookGuestWidgetPrefab()
+		/// <summary>The guest book's prefabs. The guest card (Resources GuestBookGuestWidget): an image each for frame,
+		/// background, portrait, lock, telegram, fade and style, the style icon in a frame and the fragment count in a
+		/// badge, each shown or hidden whole, and the lock text. The photo card (the window's m_PhotoWidgetPrefab): the
+		/// photo in a frame, the progress text, the fragment count in a badge, and a deco card prefab for the one deco
+		/// frame the data uses (decorations frame_id 1).</summary>
+		static void GuestBookPrefabs()
 		{
-			GameObject prefab = Prefab("GuestBookGuestWidget", "GuestBookGuestWidget");
-			Component widget = prefab != null ? Comp(prefab, "GuestBookGuestWidget") : null;
-			foreach (var (field, holder) in new[] { ("m_BadgeFragmentCountText", "BadgeFragment"), ("m_StyleImage", "Style") })
+			GameObject card = Prefab("GuestBookGuestWidget", "GuestBookGuestWidget");
+			if (card == null || card.transform.Find("Style") != null)
+				return;
+			GuestCard(Comp(card, "GuestBookGuestWidget"));
+
+			GameObject window = Prefab("GuestBookWindow", "GuestBookWindow");
+			if (Get(Comp(window, "GuestBookWindow"), "m_PhotoWidgetPrefab") is Component photo)
 			{
-				if (Get(widget, field) is Component part && part.transform.parent == prefab.transform)
-					part.transform.SetParent(AssetChild(prefab, holder).transform, false);
+				Part(photo, "m_PhotoImage", AssetChild(photo.gameObject, "Photo"));
+				Part(photo, "m_ProgressText", photo.gameObject);
+				Part(photo, "m_FragmentText", AssetChild(photo.gameObject, "FragmentBadge"));
+				Set(photo, "m_DecoWidgetPrefabs", new List<Component> { Comp(Prefab("GuestBookDecoWidget", "GuestBookDecoWidget"), "GuestBookDecoWidget") });
 			}
+		}
+
+		static void GuestCard(Component guest)
+		{
+			GameObject card = guest.gameObject;
+			foreach (string image in new[] { "m_FrameImage", "m_BgImage", "m_GuestImage", "m_LockedImage", "m_TelegramImage", "m_FadeImage" })
+				Part(guest, image, card);
+			Part(guest, "m_StyleImage", AssetChild(card, "Style"));
+			Part(guest, "m_BadgeFragmentCountText", AssetChild(card, "BadgeFragment"));
+			Part(guest, "m_LockedText", card);
+		}
+
+		const int SpecialGachaGuests = 3;
+
+		/// <summary>The special token draw (Resources SpecialGachaWindow): a guest card for each of the new floor's
+		/// guests (up to three), and the same reward card as the wishing well's.</summary>
+		static void SpecialGachaPrefab(GameObject reward)
+		{
+			GameObject window = Prefab("SpecialGachaWindow", "SpecialGachaWindow");
+			Component special = window != null ? Comp(window, "SpecialGachaWindow") : null;
+			if (special == null || Get(special, "m_GuestWidgets") is System.Array { Length: > 0 })
+				return;
+			var cards = new List<Component>();
+			for (int i = 0; i < SpecialGachaGuests; i++)
+			{
+				Component card = Add(AssetChild(window, "Guest" + i), "GuestBookGuestWidget");
+				Fill(card);
+				GuestCard(card);
+				cards.Add(card);
+			}
+			Set(special, "m_GuestWidgets", cards);
+			Set(special, "m_RewardWidgetPrefab", reward);
+		}
+
+		/// <summary>The wishing well's draw screen (Resources WishingWellUI): its reward card prefab, a button (a click
+		/// reveals the next reward) with the currency icon and the guest fragment, the guest's picture in its frame.</summary>
+		static void GachaPrefabs()
+		{
+			Component gacha = Comp(Prefab("GachaController", "WishingWellUI"), "GachaController");
+			GameObject reward = Prefab("GachaRewardWidget", "GachaRewardWidget");
+			if (gacha == null || reward == null || Get(gacha, "m_GachaRewardPrefab") == reward)
+				return;
+			Add<UnityEngine.UI.Button>(reward);
+			Component widget = Comp(reward, "GachaRewardWidget");
+			Part(widget, "m_RewardImage", reward);
+			Part(widget, "m_FragmentImage", reward);
+			Part(widget, "m_FragmentGuestImage", ((Component)Get(widget, "m_FragmentImage")).gameObject);
+			Set(gacha, "m_GachaRewardPrefab", reward);
+			SpecialGachaPrefab(reward);
+		}
+
+		/// <summary>A prefab's part of its own: a child of holder named after the field, with a component of the
+		/// field's type (a plain view gives fields of one type one shared object).</summary>
+		static void Part(Component owner, string field, GameObject holder)
+		{
+			System.Type type = Get(owner, field)?.GetType();
+			if (type != null)
+				Set(owner, field, AssetChild(holder, field).AddComponent(type));
 		}
 
 		/// <summary>The dialogue actors (Resources DialogueActorLeft/Right): the character image and the text panel

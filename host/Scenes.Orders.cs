@@ -30,21 +30,20 @@ namespace Host
 			StatusIndicatorPrefab();
 		}
 
-		/// <summary>The badge over a room (RoomOverviewController's RoomServiceStatusUI): each status image starts
-		/// hidden, as the prefab holds them; the indicator shows one at a time.</summary>
+		/// <summary>The badge over a room (RoomOverviewController's RoomServiceStatusUI): an image of its own for each
+		/// status, each starting hidden as the prefab holds them (the indicator shows one at a time), and the gauge.</summary>
 		static void StatusIndicatorPrefab()
 		{
 			GameObject prefab = Prefab("RoomServiceStatusIndicator", "RoomServiceStatusUI");
 			Component indicator = prefab != null ? Comp(prefab, "RoomServiceStatusIndicator") : null;
-			if (indicator == null)
+			if (indicator == null || prefab.transform.Find("deliveryStatus") != null)
 				return;
-			Fill(indicator);
-			foreach (string status in new[] { "orderStatus", "recoveryStatus", "rewardStatus", "checkoutStatus", "deliveryStatus", "mask", "highlight" })
-			{
-				object view = Get(indicator, status);
-				(view as Component)?.gameObject.SetActive(false);
-				(view as GameObject)?.SetActive(false);
-			}
+			foreach (string image in new[] { "orderStatus", "recoveryStatus", "rewardStatus", "checkoutStatus", "deliveryStatus", "progressGauge", "completionBG" })
+				Set(indicator, image, Add<UnityEngine.UI.Image>(AssetChild(prefab, image)));
+			foreach (string part in new[] { "mask", "highlight", "timerHand" })
+				Set(indicator, part, AssetChild(prefab, part));
+			foreach (string hidden in new[] { "orderStatus", "recoveryStatus", "rewardStatus", "checkoutStatus", "deliveryStatus", "mask", "highlight" })
+				prefab.transform.Find(hidden).gameObject.SetActive(false);
 		}
 	}
 }

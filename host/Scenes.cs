@@ -30,7 +30,7 @@ namespace Host
 			SceneManager.Register(Boot, () => Build(BuildBoot));
 			SceneManager.Register(Hotel, () => Build(BuildHotel));
 			foreach (string scene in TutorialScenes())
-				SceneManager.Register(scene, () => Build(() => new List<GameObject> { Obj(scene) }));
+				SceneManager.Register(scene, () => Build(() => BuildTutorial(scene)));
 		}
 
 		static void Build(Func<List<GameObject>> builder)
@@ -303,6 +303,7 @@ namespace Host
 
 			GuestPrefabs();
 			ProgressionPrefabs();
+			DecoPrefabs();
 			MillPrefabs();
 
 			// The guest queue in front of the hotel.

@@ -244,7 +244,7 @@ public class TapExpandHotelHandler : MonoBehaviour
         HotelTouchManager.Instance.Reset();
     }
 
-    private void HandleGachaTokenPopUp_OnConfirm()
+    public void HandleGachaTokenPopUp_OnConfirm()
     {
         PopUpController.Instance.DismissPopup();
         if( null == m_WishingWellController )

@@ -4,7 +4,8 @@ using Newtonsoft.Json.Linq;
 using Xunit;
 
 // Hotel jobs through the host's start: J9 expanding the hotel (floor 1), J7 unlocking a guest room with coins, J6
-// entering and leaving it, J5 the hotel view's pan and pinch, J10 the overview screen.
+// entering and leaving it, J8 upgrading it, J5 the hotel view's pan and pinch, J10 the overview screen. Coins and the
+// player level are set in the save the next start loads.
 public class JobsHotelTests : IDisposable
 {
 	readonly string m_DataFolder = Path.Combine(Path.GetTempPath(), "jobs-hotel-" + Guid.NewGuid().ToString("N"));
@@ -36,7 +37,7 @@ public class JobsHotelTests : IDisposable
 	string Room1State() => (string)Save("UnlockRoomManager")["proxies"]["GUEST_ROOM1"]["currentState"];
 
 	[Fact]
-	public void ExpandBuildsFloorOneWhoseRoomIsRefusedWithTooFewCoinsAndUnlockedWithEnoughThenEnteredAndLeft()
+	public void ExpandBuildsFloorOneWhoseRoomIsRefusedWithTooFewCoinsUnlockedWithEnoughEnteredLeftAndUpgraded()
 	{
 		string first = HostProcess.Run(m_DataFolder, BuildFloorOne[0], BuildFloorOne[1], BuildFloorOne[2], BuildFloorOne[3], BuildFloorOne[4], "pause", "quit");
 		Assert.Contains("EXPAND_HOTEL_POPUP_SHOWN", first);
@@ -61,7 +62,18 @@ public class JobsHotelTests : IDisposable
 		// Left through the room window's close, entered again by a tap (EnterRoom 37040, LeaveRoom 37041).
 		Assert.Matches("(?s)37041 .*37040 ", File.ReadAllText(Path.Combine(m_DataFolder, "analytics.log")));
 
-		Assert.DoesNotContain("[Exception]", first + refused + unlocked);
+		// J8: room level 2 asks for player level 2 (set in the save) and costs 200 coins.
+		string file = Path.Combine(m_DataFolder, "SaveGames", "Player", "ProgressionModel.json");
+		JObject progression = JObject.Parse(File.ReadAllText(file));
+		progression["m_CurrentLevel"] = 2;
+		File.WriteAllText(file, progression.ToString());
+		string upgraded = HostProcess.Run(m_DataFolder, "wait 2", "tap Room1", "wait 2", "click GuestRoomWindow(Clone) HandleUpgradeClick",
+			"click UpgradeGuestRoomPopup(Clone) HandleUpgrade", "wait 2", "pause", "quit");
+		Assert.Contains("ROOM_UPGRADED", upgraded);
+		Assert.Equal(2, (int)Save("HotelManager")["proxies"]["1"]["roomLevel"]);
+		Assert.Equal(200, (int)Save("Currency")["m_SoftCurrency1"]);
+
+		Assert.DoesNotContain("[Exception]", first + refused + unlocked + upgraded);
 	}
 
 	[Fact]

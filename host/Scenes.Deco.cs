@@ -1,0 +1,36 @@
+// The decorations' prefabs (decorations prefab_name), as the project's Resources hold one for each placed deco: a
+// DecoController over a collider the room's touch ray picks it by (DecoController puts it on its deco layer). A
+// painted deco (surface "paint") is a texture, not a prefab. Set on the prefab templates themselves, so every copy
+// has them.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using static Host.Wire;
+
+namespace Host
+{
+	static partial class Scenes
+	{
+		static void DecoPrefabs()
+		{
+			string file = Path.Combine(AppContext.BaseDirectory, "Resources", "CSV", "decorations.csv");
+			if (!File.Exists(file))
+				return;
+			string[] lines = File.ReadAllLines(file);
+			string[] header = lines[0].Split(',');
+			int prefabColumn = Array.IndexOf(header, "prefab_name"), surfaceColumn = Array.IndexOf(header, "surface");
+			foreach (string[] cells in lines.Skip(1).Select(l => l.Split(',')))
+			{
+				if (prefabColumn < 0 || surfaceColumn < 0 || cells.Length <= prefabColumn || cells[surfaceColumn].Trim() == "paint")
+					continue;
+				GameObject prefab = Prefab("DecoController", cells[prefabColumn].Trim());
+				if (prefab != null && prefab.GetComponent<Collider>() == null)
+				{
+					var collider = Add<BoxCollider>(prefab);
+					collider.center = new Vector3(0.5f, 0.5f, 0.5f);
+				}
+			}
+		}
+	}
+}
