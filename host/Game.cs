@@ -184,13 +184,15 @@ namespace Host
 		}
 
 		/// <summary>The public handler METHOD of a component of the object, as a control's persistent listener calls
-		/// it. Arguments are converted to the parameters' types; an object parameter takes the live object so named,
+		/// it (or an inspector button's method, as the editor calls it). Arguments are converted to the parameters' types; an object parameter takes the live object so named,
 		/// else the prefab (plain view) of the component type so named.</summary>
 		static void Call(GameObject go, string method, string[] args)
 		{
 			foreach (Component c in go.GetComponents<Component>())
 			{
-				MethodInfo m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
+				// Public handlers, and the methods the inspector shows as buttons ([Button]), which the editor calls.
+				MethodInfo m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+					.Where(x => x.IsPublic || x.GetCustomAttributes().Any(a => a.GetType().Name == "ButtonAttribute"))
 					.FirstOrDefault(x => x.Name == method && x.GetParameters().Count(p => !p.IsOptional) <= args.Length && args.Length <= x.GetParameters().Length);
 				if (m == null)
 					continue;
@@ -301,9 +303,9 @@ namespace Host
 			if (a.GetComponents<Component>().Any(c => c is IBeginDragHandler || c is IDragHandler))
 			{
 				var data = Pointer(a);
-				// Into the world (an object without a RectTransform), the same touch is a finger that Lean Touch
-				// sees too: over the UI for the first half, over the world for the second.
-				if (!(b.transform is RectTransform))
+				// Into the world (an object under no canvas), the same touch is a finger that Lean Touch sees too:
+				// over the UI for the first half, over the world for the second.
+				if (b.GetComponentInParent<Canvas>() == null)
 					LeanTouch.SimulateDrag(pa, pb, DragFrames, DragFrames / 2 + 1);
 				ExecuteEvents.Execute(a, data, ExecuteEvents.pointerDownHandler);
 				ExecuteEvents.Execute(a, data, ExecuteEvents.beginDragHandler);

@@ -1,7 +1,7 @@
 // The decorations' prefabs (decorations prefab_name), as the project's Resources hold one for each placed deco: a
 // DecoController over a collider the room's touch ray picks it by (DecoController puts it on its deco layer). A
 // painted deco (surface "paint") is a texture, not a prefab. Set on the prefab templates themselves, so every copy
-// has them.
+// has them. The room structures' walls get the colliders a released wallpaper hits.
 using System;
 using System.IO;
 using System.Linq;
@@ -30,6 +30,17 @@ namespace Host
 					var collider = Add<BoxCollider>(prefab);
 					collider.center = new Vector3(0.5f, 0.5f, 0.5f);
 				}
+			}
+
+			// The room structures' walls (RoomPieceRefs' wall renderers) take the wallpaper where a finger lets it go:
+			// each has a collider on its wall layer.
+			for (int i = 1; i <= 5; i++)
+			{
+				GameObject structure = Prefab("RoomPieceRefs", "room_structure" + i);
+				if (structure == null || !(Get(Comp(structure, "RoomPieceRefs"), "m_WallRenderers") is MeshRenderer[] walls))
+					continue;
+				foreach (MeshRenderer wall in walls.Where(w => w != null && w.GetComponent<Collider>() == null))
+					Add<BoxCollider>(wall.gameObject).size = new Vector3(5f, 3.5f, 0.1f);
 			}
 		}
 	}

@@ -1,8 +1,8 @@
-// The hotel view's parts as their scene and prefab files hold them: each floor roof's build animation, the room
-// unlock effect's and the room structures' upgrade effect (Animators whose clips end with an animation event: the HotelManager's upgrade animation is done,
-// the effect is done), the guest rooms' unlock popup and states, and the rows of references the popups' inspectors
-// fill (HotelExpansionPopup's requirement rows, the room window's stars); prefab values are set on the prefab templates themselves so every
-// copy has them.
+// The hotel view's parts as their scene and prefab files hold them: the animators of each floor's roof (build
+// clip), the room unlock effect and the room structures' upgrade effect, whose clips end with an animation event
+// (AnimationClipEvent plays the engine's part); the guest rooms' unlock popup and states; and the rows of references
+// the popups' inspectors fill (HotelExpansionPopup's requirement rows, the room window's stars). Prefab values are
+// set on the prefab templates themselves, so every copy has them.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -12,10 +12,10 @@ namespace Host
 {
 	static partial class Scenes
 	{
-		/// <summary>Seconds an animator's clip plays (the roof's build, the room unlock effect).</summary>
+		/// <summary>Seconds each of these clips plays.</summary>
 		internal const float ClipLength = 1f;
 
-		static void HotelPopups()
+		static void HotelPrefabs()
 		{
 			// Prefabs whose arrays the code sizes itself (stars, requirement rows): each element filled.
 			foreach (var (type, path) in new[] { ("HotelExpansionPopup", "HotelExpansionPopup"), ("RoomUIController", "GuestRoomWindow"),

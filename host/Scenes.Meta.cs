@@ -109,7 +109,7 @@ namespace Host
 		{
 			Component gacha = Comp(Prefab("GachaController", "WishingWellUI"), "GachaController");
 			GameObject reward = Prefab("GachaRewardWidget", "GachaRewardWidget");
-			if (gacha == null || reward == null || Get(gacha, "m_GachaRewardPrefab") == reward)
+			if (gacha == null || reward == null || Get(gacha, "m_GachaRewardPrefab") is GameObject set && set == reward)
 				return;
 			Add<UnityEngine.UI.Button>(reward);
 			Component widget = Comp(reward, "GachaRewardWidget");

@@ -22,6 +22,16 @@ namespace Host
 			Add(Obj("CameraAnchor", house.transform, 0f, 1.5f, 0f), "CameraConfiguration");
 		}
 
+		/// <summary>The trading post beside the hotel: a building tagged "room" whose touch manager shows its popup.</summary>
+		static GameObject TradingPost()
+		{
+			GameObject post = Obj("TradingPost", null, 14f, 0f, 0f, tag: "room");
+			Add<BoxCollider>(post).size = new Vector3(3f, 3f, 3f);
+			Add(Obj("CameraAnchor", post.transform, 0f, 1.5f, 0f), "CameraConfiguration");
+			Set(Add(post, "TradingTouchManager"), "popup", Resources.Load<GameObject>("TradingPopup"));
+			return post;
+		}
+
 		/// <summary>The mill prefabs, one per row of mills_serial and mills_parallel, at their prefab_name.</summary>
 		static void MillPrefabs()
 		{
@@ -54,7 +64,7 @@ namespace Host
 		static void MillPrefab(int id, string prefabName, bool serial, GameObject popup)
 		{
 			GameObject mill = Prefab(serial ? "SerialMillController" : "ParallelMillController", prefabName);
-			if (mill == null || Get(Comp(mill, "UnlockRoomManager"), "popup") == popup)
+			if (mill == null || ReferenceEquals(Get(Comp(mill, "UnlockRoomManager"), "popup"), popup))
 				return; // built by an earlier load of the scene
 			mill.tag = "room";
 			Component unlock = Add(mill, "UnlockRoomManager");

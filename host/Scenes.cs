@@ -257,7 +257,7 @@ namespace Host
 			Tappable(well, _ => Call(wishingWell, "ShowPopup", wishingWellUI));
 			GameObject expandIcon = Obj("ExpandIcon", null, 0f, 2 * FloorHeight, -1f);
 			Tappable(expandIcon, go => Call(expand, "HandleExpandIcon_OnTapped", go));
-			HotelPopups();
+			HotelPrefabs();
 			Fill(expand);
 			Fill(wishingWell);
 			roots.AddRange(new[] { well, expandIcon });
@@ -305,6 +305,7 @@ namespace Host
 			ProgressionPrefabs();
 			DecoPrefabs();
 			MillPrefabs();
+			roots.Add(TradingPost());
 
 			// The guest queue in front of the hotel.
 			GameObject telegrams = Obj("TelegramController");
