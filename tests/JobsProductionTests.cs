@@ -23,13 +23,15 @@ public class JobsProductionTests : IDisposable
 	string Analytics() => File.ReadAllText(Path.Combine(m_DataFolder, "analytics.log"));
 
 	[Fact]
-	public void TheVillageBookOpensAndARecipeDroppedOnASlotStartsItsProduct()
+	public void TheVillageBookOpensAndARecipeDroppedOnASlotStartsItsProductAndTheTradingPostShowsItsPopup()
 	{
 		// A tap where nothing is (the waypoints carry no collider) closes the book.
 		string output = HostProcess.Run(m_DataFolder, "wait 2", "tap Village1", "wait 1",
-			"drag UI/Recipe0/RecipeItem Page1/Slot0", "tap Waypoints", "wait 1", "pause", "quit");
+			"drag UI/Recipe0/RecipeItem Page1/Slot0", "tap Waypoints", "wait 1",
+			"tap TradingPost", "wait 1", "click PopUpController DismissPopup", "wait 1", "pause", "quit");
 
 		Assert.Contains("FTUE dispatch event = TRANSITIONED_TO_ROOM", output);
+		Assert.Contains("FTUE dispatch event = POPUP_DISMISSED", output);
 		Assert.Contains("FTUE dispatch event = VILLAGE_ORDER_STARTED", output);
 		Assert.Contains("FTUE dispatch event = EXITED_KITCHEN", output);
 		Assert.Equal(1, (int)Save("Refinements")["village_house_0"]["m_ProductId"]);
