@@ -1,6 +1,7 @@
-// The tutorial scenes, and the hotel scene's parts for the tutorial, hints, cutscenes, gacha and guest book (jobs J33-J38), as the scene and
-// the prefabs hold them: the tutorial backdrop the dialogue actors are overlaid on, the dialogue actor prefabs
-// (character and text panel sliding in, the text, the tap-anywhere and skip controls), the guest book button's fragment badge, the guest book's, the wishing well's and the special token draw's cards, the cheats panel's cut scene id.
+// The tutorial scenes, and the hotel scene's parts for hints, cut scenes, the gacha and the guest book (jobs J33-J38),
+// as the scenes and prefabs hold them: the tutorial backdrop the dialogue actors are overlaid on, the dialogue actor
+// prefabs, the guest book button's fragment badge, the cards of the guest book, the wishing well and the special
+// token draw, and the cheats panel's cut scene id.
 using System.Collections.Generic;
 using UnityEngine;
 using static Host.Wire;
@@ -28,8 +29,8 @@ namespace Host
 			return new List<GameObject> { root };
 		}
 
-		/// <summary>The HUD's tutorial backdrop: a full-screen image under its BackdropController; the dialogue
-		/// actors are placed beside it.</summary>
+		/// <summary>The hotel scene's parts: the HUD's tutorial backdrop (a full-screen image under its
+		/// BackdropController; the dialogue actors are placed beside it), the prefabs, the badge and the id field.</summary>
 		static void MetaScene(Component hud, Component cheats)
 		{
 			if (Get(hud, "tutorialBackdrop") is GameObject backdrop)
