@@ -17,7 +17,7 @@ public class SimpleTooltip : AbstractTooltip
 
 	public void StartHold(string text)
 	{
-		this.StartHold(null);
+		this.StartHold((GameObject)null);
 
 		if((bool) this.m_Text)
 		{
