@@ -604,16 +604,24 @@ namespace Host
 			One(overview, "OverviewUIController");
 			Set(hud, "overviewPanel", overview);
 
-			GameObject Element(string field, string component = null)
+			GameObject Element(string field, string component = null, Transform parent = null)
 			{
-				GameObject go = Obj(field, root.transform);
+				GameObject go = Obj(field, parent ?? root.transform);
 				if (component != null)
 					Fill(One(go, component));
 				Set(hud, field, go);
 				return go;
 			}
-			GameObject currency = Element("currencyPanel", "CurrencyPanel");
-			Element("premiumCurrencyPanel");
+			// The currency bar stays in the scene while the HUD hides its two counters: the counters are its children
+			// (HUDElementsVisibilityManager finds the bar from the coins' counter, CheatsManager finds it in the scene).
+			GameObject currencyBar = Obj("currencyBar", root.transform);
+			Component currencyPanel = One(currencyBar, "CurrencyPanel");
+			Transform coins = Element("currencyPanel", parent: currencyBar.transform).transform;
+			Transform gems = Element("premiumCurrencyPanel", parent: currencyBar.transform).transform;
+			Set(currencyPanel, "soft1", coins);
+			Set(currencyPanel, "hard", gems);
+			Set(currencyPanel, "soft1Text", Add<TMPro.TMP_Text>(Obj("Text", coins)));
+			Set(currencyPanel, "hardText", Add<TMPro.TMP_Text>(Obj("Text", gems)));
 			Element("progressionPanel", "ProgressionPanel");
 			OnClick(Element("friendsButton"), () => { });
 			GameObject guestBook = Element("guestBookButton", "GuestBookButtonManager");

@@ -91,7 +91,7 @@ public class LevelUpPopup : MonoBehaviour
 			}
 			else if (rewardTypes[i] == LevelUpReward.RewardType.PRODUCTS)
 			{
-				var tooltipTrigger = t.GetComponentInChildren<ProductTooltipTrigger>();
+				var tooltipTrigger = t.GetComponentInChildren<ProductTooltipTrigger>(true);
 				int rewardProductId = tooltipTrigger.id;
 				List<Tuple<int, int>> rewardProductsList = levelupRewards.rewardProducts;
 				foreach (Tuple<int, int> pair in rewardProductsList)
