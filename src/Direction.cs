@@ -8,5 +8,4 @@ public enum Direction
 	Right	= 1,	// left wall, facing +x
 	Up		= 2,
 	Left	= 3,	// right wall, facing -x
-	Max		= 4,
 }

@@ -18,14 +18,6 @@ public static class GameRpc {
 		set;
 	}
 	public static string jwt;
-
-	/// <summary>
-	/// The game server is looked for on this machine unless gameServerUrl is set otherwise.
-	/// </summary>
-	static GameRpc()
-	{
-		gameServerUrl = "http://localhost:8080/jsonrpc";
-	}
 	
 	public static Future<T> JsonRPC<T>(string method)
 	{

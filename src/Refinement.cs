@@ -225,9 +225,4 @@ public class Refinement
 		onCompleted(this);
 		RefinementCompleted(this);
 	}
-
-	public override string ToString()
-	{
-		return string.Format("[Refinement: slotId={0}, productId={1}, quantity={2}, timeLeft={3}]", m_SlotId, m_ProductId, m_Quantity, GetTimeLeft());
-	}
 }

@@ -15,7 +15,6 @@ public abstract class RoomAdapter : MonoBehaviour, IRoomController
 
 	private int m_Level;
 	private Camera m_RoomCamera;
-	private RoomPieceRefs m_RoomComponents;
 	private Bounds m_RoomBounds;
 
 	protected readonly List<IDecoController> m_Decos = new List<IDecoController>();
@@ -48,8 +47,6 @@ public abstract class RoomAdapter : MonoBehaviour, IRoomController
 
 	public RoomStaticData staticData { get { return RoomStaticData.Get(roomId); } }
 
-	protected RoomPieceRefs roomComponents { get { return m_RoomComponents; } }
-
 	#endregion
 
 	#region Setup
@@ -63,7 +60,6 @@ public abstract class RoomAdapter : MonoBehaviour, IRoomController
 	/// <summary> The room's extent is the box collider of its current structure. </summary>
 	public virtual void Resize(RoomPieceRefs roomComponents)
 	{
-		m_RoomComponents = roomComponents;
 		if (null != roomComponents && null != roomComponents.roomCollider)
 		{
 			m_RoomBounds = roomComponents.roomCollider.bounds;

@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Plays the game's sound events and keeps the sound and music mute state, which the settings
-/// toggles set and store in PlayerPrefs ("SoundToggle", "MusicToggle": 1 on, 0 off).
+/// Plays the game's sound events and takes the settings toggles' sound and music mute.
 /// </summary>
 public class SoundManager : MonoBehaviour
 {
@@ -31,9 +30,6 @@ public class SoundManager : MonoBehaviour
 
 	private static SoundManager s_Instance;
 
-	private bool m_SoundMuted;
-	private bool m_MusicMuted;
-
 	/// <summary> The scene's sound manager, made on first use when the scene has none. </summary>
 	public static SoundManager Instance
 	{
@@ -60,25 +56,22 @@ public class SoundManager : MonoBehaviour
 	void Awake()
 	{
 		s_Instance = this;
-		m_SoundMuted = 0 == PlayerPrefs.GetInt("SoundToggle", 1);
-		m_MusicMuted = 0 == PlayerPrefs.GetInt("MusicToggle", 1);
 	}
 
 	/// <summary>
 	/// Plays the event's effect. Clips and playback are the engine's audio, which this build has
-	/// none of, so nothing is heard either way; muting is kept for the settings.
+	/// none of, so nothing is heard either way.
 	/// </summary>
 	public static void DispatchSoundEvent(SoundEvent soundEvent)
 	{
 	}
 
+	/// <summary> Nothing plays here, so there is nothing to mute. </summary>
 	public void MuteSound(bool mute)
 	{
-		m_SoundMuted = mute;
 	}
 
 	public void MuteMusic(bool mute)
 	{
-		m_MusicMuted = mute;
 	}
 }

@@ -6,11 +6,6 @@ namespace Notifications
 	/// </summary>
 	public enum NotificationIcon
 	{
-		Bell,
-		Clock,
 		Event,
-		Heart,
-		Message,
-		Star,
 	}
 }

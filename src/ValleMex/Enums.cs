@@ -37,8 +37,6 @@ namespace ValleMex
 
 	public enum ConnectionState
 	{
-		Disconnected = 0,
-		Connecting = 1,
 		Connected = 2
 	}
 
@@ -61,10 +59,7 @@ namespace ValleMex
 		Success = 0
 	}
 
-	public enum ConsumeItemResult
-	{
-		Success = 0
-	}
+	public enum ConsumeItemResult { }
 
 	public enum PurchaseStatus
 	{

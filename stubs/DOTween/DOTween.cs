@@ -7,14 +7,9 @@ namespace DG.Tweening
 {
 	public class DOTween
 	{
-		sealed class InitResult : IDOTweenInit
-		{
-		}
-
 		/// <summary>Recycling and log settings have no effect here; tweens always run in safe mode.</summary>
-		public static IDOTweenInit Init(bool? recycleAllByDefault = null, bool? useSafeMode = null, LogBehaviour? logBehaviour = null)
+		public static void Init(bool? recycleAllByDefault, bool? useSafeMode, LogBehaviour? logBehaviour)
 		{
-			return new InitResult();
 		}
 
 		public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)

@@ -27,9 +27,4 @@ namespace DG.Tweening
 	{
 		ErrorsOnly
 	}
-
-	/// <summary>Returned by DOTween.Init.</summary>
-	public interface IDOTweenInit
-	{
-	}
 }

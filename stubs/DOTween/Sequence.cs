@@ -75,7 +75,6 @@ namespace DG.Tweening
 				float f = EaseCurve.Evaluate(easeType, pos / duration, easeOvershoot);
 				time = Math.Max(0f, Math.Min(1f, f)) * duration;
 			}
-			if (loopType == LoopType.Yoyo && (loopIndex & 1) == 1) time = duration - time;
 			RenderSpan(m_PrevTime, time, internalCallbacks);
 			m_PrevTime = time;
 		}
@@ -131,8 +130,6 @@ namespace DG.Tweening
 			{
 				if (item.tween == null) continue;
 				item.tween.active = false;
-				Sequence nested = item.tween as Sequence;
-				if (nested != null) nested.DeactivateNested();
 			}
 		}
 	}

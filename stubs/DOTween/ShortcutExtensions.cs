@@ -11,19 +11,14 @@ namespace DG.Tweening
 			return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
 		}
 
-		internal static Vector3 Snap(Vector3 v, bool snapping)
+		public static Tweener DOMove(this Transform target, Vector3 endValue, float duration)
 		{
-			return snapping ? new Vector3(Mathf.Round(v.x), Mathf.Round(v.y), Mathf.Round(v.z)) : v;
+			return new TweenerCore<Vector3>(target, () => target.position, x => target.position = x, endValue, duration, Lerp);
 		}
 
-		public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
+		public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration)
 		{
-			return new TweenerCore<Vector3>(target, () => target.position, x => target.position = Snap(x, snapping), endValue, duration, Lerp);
-		}
-
-		public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
-		{
-			return new TweenerCore<Vector3>(target, () => target.localPosition, x => target.localPosition = Snap(x, snapping), endValue, duration, Lerp);
+			return new TweenerCore<Vector3>(target, () => target.localPosition, x => target.localPosition = x, endValue, duration, Lerp);
 		}
 
 		/// <summary>Rotates by the shortest way to the given local euler angles (DOTween's RotateMode.Fast).</summary>

@@ -1,7 +1,7 @@
 // Stand-in for DOTween (Demigiant, DG.Tweening 1.1.x): Tween, the base of Tweener and Sequence.
 // Tweens run in the engine stand-in's simulated time (see TweenManager): a tween starts (captures its start
 // value) at its first update, moves over its duration with its ease and loops, sets its end value, then calls
-// OnComplete, and is killed (OnKill) at the end of that update.
+// OnComplete, and is killed at the end of that update.
 using System;
 
 namespace DG.Tweening
@@ -16,7 +16,6 @@ namespace DG.Tweening
 		internal float easeOvershoot = 1.70158f;
 		internal TweenCallback onComplete;
 		internal TweenCallback onUpdate;
-		internal TweenCallback onKill;
 
 		internal bool active = true;
 		internal bool isPlaying = true;   // autoplay

@@ -103,7 +103,6 @@ namespace DG.Tweening
 			s_Active.Remove(t);
 			Sequence s = t as Sequence;
 			if (s != null) s.DeactivateNested();
-			if (t.onKill != null) Invoke(t.onKill);
 		}
 
 		internal static void Invoke(TweenCallback callback)

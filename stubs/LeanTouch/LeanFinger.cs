@@ -13,9 +13,9 @@ namespace Lean
 			public float Age;
 			internal Vector2 ScreenPosition;
 
-			public Vector3 GetWorldPosition(float distance, Camera camera = null)
+			public Vector3 GetWorldPosition(float distance)
 			{
-				if (camera == null) camera = Camera.main;
+				Camera camera = Camera.main;
 				if (camera == null)
 				{
 					Debug.LogError("Failed to find camera");
@@ -31,7 +31,6 @@ namespace Lean
 		internal bool LastSet;              // touching last frame
 		internal bool Tap;
 		internal bool Swipe;
-		internal bool HeldRaised;
 		internal bool OverGui;
 		internal Vector2 StartScreenPosition;
 		internal Vector2 LastScreenPosition;
@@ -45,7 +44,6 @@ namespace Lean
 
 		internal bool Down { get { return Set && !LastSet; } }
 		internal bool Up { get { return !Set && LastSet; } }
-		internal Vector2 ScreenDelta { get { return ScreenPosition - LastScreenPosition; } }
 
 		/// <summary>Whether the finger is over a UI element now (the simulated input says so).</summary>
 		public bool IsOverGui { get { return OverGui; } }

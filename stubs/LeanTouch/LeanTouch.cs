@@ -1,10 +1,11 @@
 // Stand-in for Lean Touch (old 2.x API, namespace Lean): LeanTouch, the static touch state and the static
 // delegate fields the game subscribes to (fields, not events: the game assigns null to them).
 // Input comes from the stand-in-only driver below (SimulateTap, SimulateDrag), which the host calls; each
-// frame (UnityEngine.Engine.FrameUpdate) the fingers are updated and, per finger, OnFingerDown, OnFingerSet,
-// OnFingerDrag, OnFingerHeld*, OnFingerUp, OnFingerTap and OnFingerSwipe are raised, then OnMultiTap, OnDrag,
-// OnSoloDrag, OnMultiDrag and OnPinch. A finger stays in Fingers during the frame it goes up. When the engine
-// stand-in's clock is seen to have gone back (Engine.Reset), simulated input and fingers from before are dropped.
+// frame (UnityEngine.Engine.FrameUpdate) the fingers are updated and, per finger, OnFingerDown, OnFingerUp,
+// OnFingerTap and OnFingerSwipe are raised, then OnMultiTap, OnSoloDrag, OnMultiDrag and OnPinch; the game only
+// clears the other delegate fields, so they are never raised. A finger stays in Fingers during the frame it goes
+// up. When the engine stand-in's clock is seen to have gone back (Engine.Reset), simulated input and fingers from
+// before are dropped.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -15,7 +16,6 @@ namespace Lean
 	{
 		internal const float TapThreshold = 0.2f;    // seconds: longest tap; also the swipe window
 		internal const float SwipeThreshold = 50f;   // scaled pixels
-		internal const float HeldThreshold = 1f;     // seconds
 
 		public static LeanTouch Instance;
 		public static List<LeanFinger> Fingers = new List<LeanFinger>();
@@ -77,8 +77,7 @@ namespace Lean
 		{
 			internal LeanFinger finger;
 			internal readonly Queue<Vector2> positions = new Queue<Vector2>();
-			internal bool overGui;
-			internal int overGuiPoints = int.MaxValue;   // points played over the UI while overGui is set
+			internal int overGuiPoints;   // the first points played are over the UI
 			internal int played;
 		}
 
@@ -93,32 +92,24 @@ namespace Lean
 		}
 
 		/// <summary>Stand-in only: a finger goes down at the position next frame and up the frame after.</summary>
-		public static void SimulateTap(Vector2 screenPosition, bool overGui = false)
+		public static void SimulateTap(Vector2 screenPosition)
 		{
-			Simulate(new[] { screenPosition }, overGui);
+			Simulate(new[] { screenPosition }, 0);
 		}
 
 		/// <summary>Stand-in only: a finger goes down at from, moves evenly to reach to after the given number
-		/// of frames, and goes up the frame after.</summary>
-		public static void SimulateDrag(Vector2 from, Vector2 to, int frames, bool overGui = false)
+		/// of frames (at least 1), and goes up the frame after. With overGuiPoints, the finger is over a UI element
+		/// for the path's first overGuiPoints points (the press included) and over the world after them, as a
+		/// drag from a UI control into the scene.</summary>
+		public static void SimulateDrag(Vector2 from, Vector2 to, int frames, int overGuiPoints = 0)
 		{
-			if (frames < 1) frames = 1;
 			Vector2[] path = new Vector2[frames + 1];
 			for (int i = 0; i <= frames; i++)
 			{
 				float t = (float)i / frames;
 				path[i] = new Vector2(from.x + (to.x - from.x) * t, from.y + (to.y - from.y) * t);
 			}
-			Simulate(path, overGui);
-		}
-
-		/// <summary>Stand-in only: as SimulateDrag, the finger over a UI element for the path's first overGuiPoints
-		/// points (the press included) and over the world after them, as a drag from a UI control into the scene.</summary>
-		public static void SimulateDrag(Vector2 from, Vector2 to, int frames, int overGuiPoints)
-		{
-			SimulateDrag(from, to, frames, true);
-			ScriptedTouch touch = s_Touches[s_Touches.Count - 1];
-			touch.overGuiPoints = overGuiPoints;
+			Simulate(path, overGuiPoints);
 		}
 
 		/// <summary>Stand-in only: whether simulated input is still being played.</summary>
@@ -138,10 +129,10 @@ namespace Lean
 			s_LastFrame = frame;
 		}
 
-		static void Simulate(Vector2[] path, bool overGui)
+		static void Simulate(Vector2[] path, int overGuiPoints)
 		{
 			CheckEngineReset();
-			ScriptedTouch touch = new ScriptedTouch { overGui = overGui };
+			ScriptedTouch touch = new ScriptedTouch { overGuiPoints = overGuiPoints };
 			foreach (Vector2 p in path) touch.positions.Enqueue(p);
 			s_Touches.Add(touch);
 		}
@@ -193,23 +184,8 @@ namespace Lean
 			foreach (LeanFinger f in Fingers.ToArray())
 			{
 				if (f.Down) Raise(OnFingerDown, f);
-				if (f.Set)
-				{
-					Raise(OnFingerSet, f);
-					if (f.ScreenDelta != Vector2.zero) Raise(OnFingerDrag, f);
-					if (f.Age >= HeldThreshold && f.TotalDeltaMagnitude * ScalingFactor < SwipeThreshold)
-					{
-						if (!f.HeldRaised)
-						{
-							f.HeldRaised = true;
-							Raise(OnFingerHeldDown, f);
-						}
-						Raise(OnFingerHeldSet, f);
-					}
-				}
 				if (f.Up)
 				{
-					if (f.HeldRaised) Raise(OnFingerHeldUp, f);
 					Raise(OnFingerUp, f);
 					if (f.Tap)
 					{
@@ -227,12 +203,8 @@ namespace Lean
 				s_GestureTapped = false;
 				s_HighestFingerCount = 0;
 			}
-			if (DragDelta != Vector2.zero)
-			{
-				if (OnDrag != null) OnDrag(DragDelta);
-				if (SoloDragDelta != Vector2.zero && OnSoloDrag != null) OnSoloDrag(SoloDragDelta);
-				if (MultiDragDelta != Vector2.zero && OnMultiDrag != null) OnMultiDrag(MultiDragDelta);
-			}
+			if (SoloDragDelta != Vector2.zero && OnSoloDrag != null) OnSoloDrag(SoloDragDelta);
+			if (MultiDragDelta != Vector2.zero && OnMultiDrag != null) OnMultiDrag(MultiDragDelta);
 			if (PinchScale != 1f && OnPinch != null) OnPinch(PinchScale);
 		}
 
@@ -251,16 +223,15 @@ namespace Lean
 				f.Set = false;
 				f.Tap = false;
 				f.Swipe = false;
-				f.HeldRaised = false;
 				f.StartScreenPosition = position;
 				f.ScreenPosition = position;
 				f.TotalDeltaMagnitude = 0f;
 				f.Snapshots.Clear();
-				f.StartedOverGui = touch.overGui;
+				f.StartedOverGui = touch.overGuiPoints > 0;
 				Fingers.Add(f);
 			}
 			else f.Age += dt;
-			f.OverGui = touch.overGui && touch.played++ < touch.overGuiPoints;
+			f.OverGui = touch.played++ < touch.overGuiPoints;
 			f.LastSet = f.Set;
 			f.Set = true;
 			f.LastScreenPosition = f.ScreenPosition;
@@ -311,9 +282,6 @@ namespace Lean
 				}
 				if (now > 0f && last > 0f) PinchScale = now / last;
 			}
-			// Simulated fingers don't rotate around each other, so there is no twist.
-			TwistDegrees = 0f;
-			TwistRadians = 0f;
 		}
 
 		static void Raise(Action<LeanFinger> handler, LeanFinger finger)

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-	public class TMP_Text : MaskableGraphic
+	public class TMP_Text : Graphic
 	{
 		private string m_text = string.Empty;
 		private bool m_isRichText = true;

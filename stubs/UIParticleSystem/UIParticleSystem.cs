@@ -2,7 +2,7 @@
 // uGUI canvas. Particles are not drawn here, so playing, stopping and clearing change nothing the game sees.
 using UnityEngine.UI;
 
-public class UIParticleSystem : MaskableGraphic
+public class UIParticleSystem : Graphic
 {
 	public void Play()
 	{

@@ -13,10 +13,9 @@ namespace UberLogger
 
 	public static class Logger
 	{
-		public static void Log(string channel, UnityEngine.Object source, LogSeverity severity, object message, params object[] par)
+		public static void Log(string channel, UnityEngine.Object source, LogSeverity severity, object message)
 		{
 			string text = message == null ? "Null" : message.ToString();
-			if (par != null && par.Length > 0) text = string.Format(text, par);
 			string level = severity == LogSeverity.Message ? "Log" : severity.ToString();
 			string prefix = string.IsNullOrEmpty(channel) ? "[" + level + "] " : "[" + level + "][" + channel + "] ";
 			Console.WriteLine(prefix + text);

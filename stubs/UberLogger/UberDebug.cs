@@ -4,28 +4,28 @@ using UberLogger;
 
 public static class UberDebug
 {
-	public static void Log(string message, params object[] par)
+	public static void Log(string message)
 	{
-		Logger.Log(null, null, LogSeverity.Message, message, par);
+		Logger.Log(null, null, LogSeverity.Message, message);
 	}
 
-	public static void LogChannel(string channel, string message, params object[] par)
+	public static void LogChannel(string channel, string message)
 	{
-		Logger.Log(channel, null, LogSeverity.Message, message, par);
+		Logger.Log(channel, null, LogSeverity.Message, message);
 	}
 
-	public static void LogWarning(object message, params object[] par)
+	public static void LogWarning(object message)
 	{
-		Logger.Log(null, null, LogSeverity.Warning, message, par);
+		Logger.Log(null, null, LogSeverity.Warning, message);
 	}
 
-	public static void LogWarningChannel(string channel, string message, params object[] par)
+	public static void LogWarningChannel(string channel, string message)
 	{
-		Logger.Log(channel, null, LogSeverity.Warning, message, par);
+		Logger.Log(channel, null, LogSeverity.Warning, message);
 	}
 
-	public static void LogErrorChannel(string channel, string message, params object[] par)
+	public static void LogErrorChannel(string channel, string message)
 	{
-		Logger.Log(channel, null, LogSeverity.Error, message, par);
+		Logger.Log(channel, null, LogSeverity.Error, message);
 	}
 }

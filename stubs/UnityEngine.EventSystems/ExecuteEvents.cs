@@ -11,16 +11,6 @@ namespace UnityEngine.EventSystems
 	{
 		public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
 
-		public static EventFunction<IPointerEnterHandler> pointerEnterHandler
-		{
-			get { return (h, d) => h.OnPointerEnter(ValidateEventData<PointerEventData>(d)); }
-		}
-
-		public static EventFunction<IPointerExitHandler> pointerExitHandler
-		{
-			get { return (h, d) => h.OnPointerExit(ValidateEventData<PointerEventData>(d)); }
-		}
-
 		public static EventFunction<IPointerDownHandler> pointerDownHandler
 		{
 			get { return (h, d) => h.OnPointerDown(ValidateEventData<PointerEventData>(d)); }

@@ -13,10 +13,5 @@ namespace UnityEngine.EventSystems
 		public Vector2 position { get; set; }
 
 		public RaycastResult pointerCurrentRaycast { get; set; }
-
-		public override string ToString()
-		{
-			return "<b>Position</b>: " + position + "\n<b>pointerCurrentRaycast</b>: " + pointerCurrentRaycast.gameObject;
-		}
 	}
 }

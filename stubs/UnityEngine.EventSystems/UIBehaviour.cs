@@ -5,8 +5,6 @@ namespace UnityEngine.EventSystems
 	[RequireComponent(typeof(RectTransform))]
 	public abstract class UIBehaviour : MonoBehaviour
 	{
-		protected virtual void Awake() { }
-
 		protected virtual void OnEnable() { }
 
 		public virtual bool IsActive()

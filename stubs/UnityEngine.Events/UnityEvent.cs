@@ -17,11 +17,6 @@ namespace UnityEngine.Events
 				m_Calls.Add(call);
 		}
 
-		protected void RemoveCall(Delegate call)
-		{
-			m_Calls.RemoveAll(c => c.Equals(call));
-		}
-
 		// Listeners added or removed while invoking take effect from the next Invoke.
 		protected Delegate[] PrepareInvoke()
 		{
@@ -39,8 +34,6 @@ namespace UnityEngine.Events
 	{
 		public void AddListener(UnityAction call) { AddCall(call); }
 
-		public void RemoveListener(UnityAction call) { RemoveCall(call); }
-
 		public void Invoke()
 		{
 			foreach (var call in PrepareInvoke())
@@ -52,8 +45,6 @@ namespace UnityEngine.Events
 	public abstract class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { AddCall(call); }
-
-		public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
 
 		public void Invoke(T0 arg0)
 		{

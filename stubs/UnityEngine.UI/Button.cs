@@ -18,12 +18,11 @@ namespace UnityEngine.UI
 		public ButtonClickedEvent onClick
 		{
 			get { return m_OnClick; }
-			set { m_OnClick = value; }
 		}
 
 		private void Press()
 		{
-			if (!IsActive() || !IsInteractable())
+			if (!IsActive() || !interactable)
 				return;
 			m_OnClick.Invoke();
 		}

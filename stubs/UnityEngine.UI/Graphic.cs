@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.Graphic and MaskableGraphic (Unity 5.5): the drawable UI base. Nothing is
+// Stand-in for UnityEngine.UI.Graphic (Unity 5.5): the drawable UI base. Nothing is
 // drawn; color, material and raycastTarget are kept for the game to read back.
 using UnityEngine.EventSystems;
 
@@ -33,14 +33,9 @@ namespace UnityEngine.UI
 			get { return transform as RectTransform; }
 		}
 
-		// Fills the mesh the graphic would draw; there is no mesh here, so nothing is added.
+		// Fills the mesh the graphic would draw; nothing is drawn here, so it is never called.
 		protected virtual void OnPopulateMesh(VertexHelper vh)
 		{
-			vh.Clear();
 		}
-	}
-
-	public abstract class MaskableGraphic : Graphic
-	{
 	}
 }

@@ -11,21 +11,21 @@ namespace UnityEngine.UI
 	{
 		public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
 		{
-			if (eventData == null || !IsActive())
+			if (!IsActive())
 				return;
 
 			GameObject hit = eventData.pointerCurrentRaycast.gameObject;
 			if (hit == null || !hit.activeInHierarchy || !hit.transform.IsChildOf(transform))
 				return;
 
-			resultAppendList.Add(new RaycastResult { gameObject = hit, module = this });
+			resultAppendList.Add(new RaycastResult { gameObject = hit });
 			if (hit.transform == transform)
 				return;
 			for (Transform t = hit.transform.parent; t != null; t = t.parent)
 			{
 				Graphic graphic = t.GetComponent<Graphic>();
 				if (graphic != null && graphic.raycastTarget && graphic.IsActive())
-					resultAppendList.Add(new RaycastResult { gameObject = t.gameObject, module = this });
+					resultAppendList.Add(new RaycastResult { gameObject = t.gameObject });
 				if (t == transform)
 					break;
 			}

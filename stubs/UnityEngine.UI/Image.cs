@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.UI.Image (Unity 5.5): keeps its sprite and fill amount.
 namespace UnityEngine.UI
 {
-	public class Image : MaskableGraphic
+	public class Image : Graphic
 	{
 		private Sprite m_Sprite;
 		private float m_FillAmount = 1f;

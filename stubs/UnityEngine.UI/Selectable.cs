@@ -8,24 +8,18 @@ namespace UnityEngine.UI
 	{
 		public enum Transition
 		{
-			None,
-			ColorTint,
-			SpriteSwap,
-			Animation
+			ColorTint
 		}
 
 		protected enum SelectionState
 		{
 			Normal,
-			Highlighted,
-			Pressed,
 			Disabled
 		}
 
 		private Transition m_Transition = Transition.ColorTint;
 		private bool m_Interactable = true;
 		private Graphic m_TargetGraphic;
-		private SelectionState m_CurrentSelectionState = SelectionState.Normal;
 
 		public Transition transition
 		{
@@ -33,17 +27,10 @@ namespace UnityEngine.UI
 			set { m_Transition = value; }
 		}
 
-		// Unset, it is the graphic on the same object, as the editor sets it when the component is added (before any Awake).
-		public Graphic targetGraphic
-		{
-			get { return m_TargetGraphic != null ? m_TargetGraphic : (m_TargetGraphic = GetComponent<Graphic>()); }
-			set { m_TargetGraphic = value; }
-		}
-
+		// The target graphic is the graphic on the same object, as the editor sets it when the component is added.
 		public Image image
 		{
-			get { return targetGraphic as Image; }
-			set { m_TargetGraphic = value; }
+			get { return (m_TargetGraphic != null ? m_TargetGraphic : (m_TargetGraphic = GetComponent<Graphic>())) as Image; }
 		}
 
 		public bool interactable
@@ -58,30 +45,17 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public virtual bool IsInteractable()
-		{
-			return m_Interactable;
-		}
-
-		// The target graphic defaults to the graphic on the same object.
-		protected override void Awake()
-		{
-			if (m_TargetGraphic == null)
-				m_TargetGraphic = GetComponent<Graphic>();
-		}
-
 		protected override void OnEnable()
 		{
 			base.OnEnable();
-			m_CurrentSelectionState = SelectionState.Normal;
 			EvaluateAndTransitionToSelectionState(true);
 		}
 
-		// An active selectable that is not interactable shows Disabled; otherwise its current state.
+		// An active selectable that is not interactable shows Disabled; otherwise Normal.
 		private void EvaluateAndTransitionToSelectionState(bool instant)
 		{
-			SelectionState state = m_CurrentSelectionState;
-			if (IsActive() && !IsInteractable())
+			SelectionState state = SelectionState.Normal;
+			if (IsActive() && !m_Interactable)
 				state = SelectionState.Disabled;
 			DoStateTransition(state, instant);
 		}

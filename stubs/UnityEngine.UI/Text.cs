@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.UI.Text (Unity 5.5): keeps its text; nothing is rendered.
 namespace UnityEngine.UI
 {
-	public class Text : MaskableGraphic
+	public class Text : Graphic
 	{
 		private string m_Text = string.Empty;
 

@@ -29,7 +29,7 @@ namespace UnityEngine.UI
 
 		public virtual void OnPointerClick(PointerEventData eventData)
 		{
-			if (!IsActive() || !IsInteractable())
+			if (!IsActive() || !interactable)
 				return;
 			isOn = !isOn;
 		}

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.AndroidJavaObject, AndroidJavaClass and AndroidJNI: there is no Java VM. Each static
+// Stand-in for UnityEngine.AndroidJavaClass and AndroidJNI: there is no Java VM. Each static
 // call on a Java class is appended as one JSON line to notifications.log in Application.persistentDataPath
 // ({"class":..., "method":..., "args":[...]}), so a scheduled or cancelled reminder can be read back; calls return
 // default values.
@@ -8,11 +8,11 @@ using Newtonsoft.Json;
 
 namespace UnityEngine
 {
-	public class AndroidJavaObject : IDisposable
+	public class AndroidJavaClass
 	{
-		internal readonly string className;
+		readonly string className;
 
-		public AndroidJavaObject(string className, params object[] args) { this.className = className; }
+		public AndroidJavaClass(string className) { this.className = className; }
 
 		public void CallStatic(string methodName, params object[] args)
 		{
@@ -21,13 +21,6 @@ namespace UnityEngine
 			Directory.CreateDirectory(folder);
 			File.AppendAllText(Path.Combine(folder, "notifications.log"), line + "\n");
 		}
-
-		public void Dispose() { }
-	}
-
-	public class AndroidJavaClass : AndroidJavaObject
-	{
-		public AndroidJavaClass(string className) : base(className) { }
 	}
 
 	public class AndroidJNI

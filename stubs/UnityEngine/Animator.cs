@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.Animator, AnimatorStateInfo, RuntimeAnimatorController, AnimatorOverrideController and
-// StateMachineBehaviour. Nothing plays: the animator keeps its parameters, current state and speed so the game can
-// read them back.
-using System.Collections.Generic;
+// StateMachineBehaviour. Nothing plays: the animator keeps its current state and speed so the game can read them
+// back; parameters are not kept.
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine
@@ -10,7 +9,6 @@ namespace UnityEngine
 	{
 		sealed class State
 		{
-			public readonly Dictionary<string, object> Parameters = new Dictionary<string, object>();
 			public int StateHash;
 			public float NormalizedTime;
 		}
@@ -37,12 +35,10 @@ namespace UnityEngine
 			}
 		}
 
-		public void SetTrigger(string name) => state.Parameters[name] = true;
-		public void ResetTrigger(string name) => state.Parameters[name] = false;
-		public void SetBool(string name, bool value) => state.Parameters[name] = value;
-		public void SetInteger(string name, int value) => state.Parameters[name] = value;
-		public bool GetBool(string name) => state.Parameters.TryGetValue(name, out object v) && v is bool b && b;
-		public int GetInteger(string name) => state.Parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
+		public void SetTrigger(string name) { }
+		public void ResetTrigger(string name) { }
+		public void SetBool(string name, bool value) { }
+		public void SetInteger(string name, int value) { }
 
 		public void Play(string stateName) => Play(StringToHash(stateName), -1, float.NegativeInfinity);
 		public void Play(string stateName, int layer, float normalizedTime) => Play(StringToHash(stateName), layer, normalizedTime);

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Canvas and CanvasGroup: nothing is drawn; the group keeps its alpha and input flags.
+// Stand-in for UnityEngine.Canvas and CanvasGroup: nothing is drawn; the group keeps its alpha.
 namespace UnityEngine
 {
 	public sealed class Canvas : Behaviour
@@ -8,7 +8,5 @@ namespace UnityEngine
 	public sealed class CanvasGroup : Behaviour
 	{
 		public float alpha { get; set; } = 1f;
-		public bool interactable { get; set; } = true;
-		public bool blocksRaycasts { get; set; } = true;
 	}
 }

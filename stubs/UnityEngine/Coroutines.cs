@@ -1,7 +1,7 @@
-// Stand-in for UnityEngine.YieldInstruction, WaitForSeconds, WaitForEndOfFrame, WaitForFixedUpdate and Coroutine,
+// Stand-in for UnityEngine.YieldInstruction, WaitForSeconds, WaitForFixedUpdate and Coroutine,
 // with the scheduler that runs coroutines and MonoBehaviour.Invoke calls on the simulated clock.
 // A coroutine runs to its first yield when started; then: null (or any other value) resumes after the next frame's
-// Update; WaitForSeconds after that many scaled seconds; WaitForEndOfFrame at the end of the frame; a yielded
+// Update; WaitForSeconds after that many seconds; WaitForFixedUpdate at the start of the next frame; a yielded
 // IEnumerator runs nested and the outer one goes on when it ends; a yielded Coroutine or AsyncOperation is waited for.
 using System;
 using System.Collections;
@@ -18,10 +18,6 @@ namespace UnityEngine
 		internal readonly float m_Seconds;
 
 		public WaitForSeconds(float seconds) { m_Seconds = seconds; }
-	}
-
-	public sealed class WaitForEndOfFrame : YieldInstruction
-	{
 	}
 
 	public sealed class WaitForFixedUpdate : YieldInstruction
@@ -118,10 +114,6 @@ namespace UnityEngine
 			{
 				case WaitForSeconds w:
 					c.m_ReadyTime = Time.s_Time + w.m_Seconds;
-					break;
-				case WaitForEndOfFrame _:
-					c.m_WaitPhase = Engine.Phase.EndOfFrame;
-					c.m_ReadyFrame = Engine.s_Phase < Engine.Phase.EndOfFrame ? frame : frame + 1;
 					break;
 				case WaitForFixedUpdate _:
 					c.m_WaitPhase = Engine.Phase.Fixed;

@@ -1,7 +1,7 @@
 // Stand-in only (no Unity counterpart): the frame driver that plays the engine's part for the host and the tests.
 // A frame: clock +1/60 s; WaitForFixedUpdate resumes; queued scene loads/unloads; Start for new behaviours;
 // Update; Invoke calls and coroutines (null, WaitForSeconds, nested, AsyncOperation); FrameUpdate (tween and touch
-// stand-ins hook here); LateUpdate; WaitForEndOfFrame resumes; then the objects given to Destroy are destroyed.
+// stand-ins hook here); LateUpdate; then the objects given to Destroy are destroyed.
 // An exception thrown by game code is logged as Debug.LogException does and the frame goes on.
 using System;
 using System.Collections.Generic;
@@ -20,11 +20,8 @@ namespace UnityEngine
 		/// <summary>True once Quit (or Application.Quit) has run; Step then does nothing until Reset.</summary>
 		public static bool HasQuit { get; private set; }
 
-		public static bool IsPaused { get; private set; }
+		internal enum Phase { Fixed, Coroutine }
 
-		internal enum Phase { Fixed, Update, Coroutine, Late, EndOfFrame, Idle }
-
-		internal static Phase s_Phase = Phase.Idle;
 		internal static readonly List<GameObject> s_Objects = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
 		internal static readonly List<Object> s_PendingDestroy = new List<Object>();
@@ -45,7 +42,6 @@ namespace UnityEngine
 		/// <summary>OnApplicationPause(paused) to every behaviour of the live, active objects.</summary>
 		public static void Pause(bool paused)
 		{
-			IsPaused = paused;
 			foreach (MonoBehaviour mb in s_Behaviours.ToArray())
 			{
 				if (!mb.m_Destroyed && mb.gameObject.IsRunning)
@@ -84,8 +80,6 @@ namespace UnityEngine
 			PlayerPrefs.Reset();
 			Resources.Reset();
 			HasQuit = false;
-			IsPaused = false;
-			s_Phase = Phase.Idle;
 		}
 
 		/// <summary>A plain view (see Resources.cs): a live object named <paramref name="name"/> with a component of
@@ -100,19 +94,16 @@ namespace UnityEngine
 		static void RunFrame()
 		{
 			Time.BeginFrame();
-			s_Phase = Phase.Fixed;
 			Scheduler.Resume(Phase.Fixed);
 			SceneManager.ProcessQueue();
 			RunStarts();
 
-			s_Phase = Phase.Update;
 			foreach (MonoBehaviour mb in s_Behaviours.ToArray())
 			{
 				if (mb.m_EnableCalled && mb.m_Started && !mb.m_Destroyed)
 					Send(mb, "Update");
 			}
 
-			s_Phase = Phase.Coroutine;
 			Scheduler.RunInvokes();
 			Scheduler.Resume(Phase.Coroutine);
 			if (FrameUpdate != null)
@@ -121,7 +112,6 @@ namespace UnityEngine
 					Guard(a);
 			}
 
-			s_Phase = Phase.Late;
 			foreach (MonoBehaviour mb in s_Behaviours.ToArray())
 			{
 				if (mb.m_EnableCalled && mb.m_Started && !mb.m_Destroyed)
@@ -134,13 +124,10 @@ namespace UnityEngine
 					Send(mb, "OnGUI");
 			}
 
-			s_Phase = Phase.EndOfFrame;
-			Scheduler.Resume(Phase.EndOfFrame);
 			ProcessDestroys();
 			s_Objects.RemoveAll(go => go.m_Destroyed);
 			s_Behaviours.RemoveAll(mb => mb.m_Destroyed);
 			Scheduler.Compact();
-			s_Phase = Phase.Idle;
 		}
 
 		static void RunStarts()

@@ -10,7 +10,7 @@ namespace UnityEngine
 	{
 		public int fontSize { get; set; }
 		public TextAnchor alignment { get; set; }
-		public GUIStyleState normal { get; set; } = new GUIStyleState();
+		public GUIStyleState normal { get; } = new GUIStyleState();
 	}
 
 	public sealed class GUIStyleState
@@ -20,6 +20,6 @@ namespace UnityEngine
 
 	public enum TextAnchor
 	{
-		UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight
+		UpperLeft
 	}
 }

@@ -1,8 +1,8 @@
-// Stand-in for UnityEngine.Input: the pointer position. The stand-in lets the host set it (the real one is read-only).
+// Stand-in for UnityEngine.Input: the pointer position; there is no pointer, so it stays at the screen's origin.
 namespace UnityEngine
 {
 	public static class Input
 	{
-		public static Vector3 mousePosition { get; set; }
+		public static Vector3 mousePosition { get; }
 	}
 }

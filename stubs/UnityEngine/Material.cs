@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Material: no shader; keeps the colour, texture and the named properties set on it.
+// Stand-in for UnityEngine.Material: no shader; keeps the colours and the texture set on it.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -6,7 +6,6 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
-		readonly Dictionary<string, Vector2> m_TextureScales = new Dictionary<string, Vector2>();
 
 		public Material() { }
 
@@ -16,7 +15,6 @@ namespace UnityEngine
 			name = source.name + " (Instance)";
 			mainTexture = source.mainTexture;
 			m_Colors = new Dictionary<string, Color>(source.m_Colors);
-			m_TextureScales = new Dictionary<string, Vector2>(source.m_TextureScales);
 		}
 
 		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
@@ -25,6 +23,6 @@ namespace UnityEngine
 		public void SetColor(string name, Color value) => m_Colors[name] = value;
 		public Color GetColor(string name) => m_Colors.TryGetValue(name, out Color c) ? c : (name == "_Color" ? Color.white : default(Color));
 
-		public void SetTextureScale(string name, Vector2 value) => m_TextureScales[name] = value;
+		public void SetTextureScale(string name, Vector2 value) { }
 	}
 }

@@ -31,7 +31,7 @@ namespace UnityEngine
 
 		public void StopAllCoroutines() => Scheduler.StopAll(this);
 
-		/// <summary>Calls the method of that name (no parameters) after the delay in scaled seconds.</summary>
+		/// <summary>Calls the method of that name (no parameters) after the delay in seconds.</summary>
 		public void Invoke(string methodName, float time) => Scheduler.Invoke(this, methodName, time);
 
 		public void CancelInvoke(string methodName) => Scheduler.CancelInvoke(this, methodName);

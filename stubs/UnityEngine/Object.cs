@@ -62,8 +62,6 @@ namespace UnityEngine
 
 		// --- copies ---
 
-		public static Object Instantiate(Object original) => Cloner.Clone(original, null, false, null);
-
 		public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false, null);
 
 		public static T Instantiate<T>(T original, Transform parent) where T : Object =>

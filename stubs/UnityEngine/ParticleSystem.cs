@@ -1,11 +1,9 @@
-// Stand-in for UnityEngine.ParticleSystem: no particles; Play/Stop keep the playing state.
+// Stand-in for UnityEngine.ParticleSystem: no particles; Play and Stop do nothing.
 namespace UnityEngine
 {
 	public sealed class ParticleSystem : Component
 	{
-		public bool isPlaying { get; private set; }
-
-		public void Play() => isPlaying = true;
-		public void Stop() => isPlaying = false;
+		public void Play() { }
+		public void Stop() { }
 	}
 }

@@ -36,8 +36,8 @@ namespace UnityEngine
 
 		public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
 
-		public Vector3 origin { get => m_Origin; set => m_Origin = value; }
-		public Vector3 direction { get => m_Direction; set => m_Direction = value.normalized; }
+		public Vector3 origin => m_Origin;
+		public Vector3 direction => m_Direction;
 		public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
 
 		public override string ToString() => "Origin: " + m_Origin + ", Dir: " + m_Direction;
@@ -47,7 +47,6 @@ namespace UnityEngine
 	{
 		public Collider collider { get; internal set; }
 		public Vector3 point { get; internal set; }
-		public float distance { get; internal set; }
 		public Transform transform => collider != null ? collider.transform : null;
 	}
 
@@ -61,9 +60,6 @@ namespace UnityEngine
 			m_Normal = inNormal.normalized;
 			m_Distance = -Vector3.Dot(m_Normal, inPoint);
 		}
-
-		public Vector3 normal => m_Normal;
-		public float distance => m_Distance;
 
 		/// <summary>Distance along the ray to the plane; false if the ray is parallel to it or points away.</summary>
 		public bool Raycast(Ray ray, out float enter)

@@ -1,14 +1,12 @@
 // Stand-in for UnityEngine.Random (the engine's random numbers), backed by System.Random with a fixed start seed so
-// runs repeat; InitState reseeds it as in Unity.
+// runs repeat.
 using System;
 
 namespace UnityEngine
 {
 	public static class Random
 	{
-		static System.Random s_Rng = new System.Random(0);
-
-		public static void InitState(int seed) => s_Rng = new System.Random(seed);
+		static readonly System.Random s_Rng = new System.Random(0);
 
 		/// <summary>A float in [0, 1], both ends included.</summary>
 		public static float value => (float)(s_Rng.Next(0x1000001) / 16777216.0);

@@ -8,10 +8,9 @@ namespace UnityEngine
 		float m_XMin, m_YMin, m_Width, m_Height;
 
 		public Rect(float x, float y, float width, float height) { m_XMin = x; m_YMin = y; m_Width = width; m_Height = height; }
-		public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
 
-		public float x { get => m_XMin; set => m_XMin = value; }
-		public float y { get => m_YMin; set => m_YMin = value; }
+		public float x => m_XMin;
+		public float y => m_YMin;
 		public float width { get => m_Width; set => m_Width = value; }
 		public float height { get => m_Height; set => m_Height = value; }
 		public float xMin => Math.Min(m_XMin, m_XMin + m_Width);
@@ -20,16 +19,10 @@ namespace UnityEngine
 		public float yMax => Math.Max(m_YMin, m_YMin + m_Height);
 
 		public Vector2 position { get => new Vector2(m_XMin, m_YMin); set { m_XMin = value.x; m_YMin = value.y; } }
-		public Vector2 size { get => new Vector2(m_Width, m_Height); set { m_Width = value.x; m_Height = value.y; } }
-		public Vector2 center => new Vector2(m_XMin + m_Width / 2f, m_YMin + m_Height / 2f);
+		public Vector2 size => new Vector2(m_Width, m_Height);
 		public Vector2 min => new Vector2(xMin, yMin);
 		public Vector2 max => new Vector2(xMax, yMax);
 
-		public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-		public bool Contains(Vector3 point) => Contains((Vector2)point);
-
-		public static bool operator ==(Rect a, Rect b) => a.Equals(b);
-		public static bool operator !=(Rect a, Rect b) => !a.Equals(b);
 		public bool Equals(Rect o) => m_XMin.Equals(o.m_XMin) && m_YMin.Equals(o.m_YMin) && m_Width.Equals(o.m_Width) && m_Height.Equals(o.m_Height);
 		public override bool Equals(object other) => other is Rect r && Equals(r);
 		public override int GetHashCode() => HashCode.Combine(m_XMin, m_YMin, m_Width, m_Height);

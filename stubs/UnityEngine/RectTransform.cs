@@ -4,11 +4,11 @@ namespace UnityEngine
 {
 	public sealed class RectTransform : Transform
 	{
-		public enum Axis { Horizontal, Vertical }
+		public enum Axis { Horizontal }
 
 		public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
 		public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-		public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
+		public Vector2 pivot { get; } = new Vector2(0.5f, 0.5f);
 		public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
 
 		internal RectTransform() { }
@@ -73,12 +73,8 @@ namespace UnityEngine
 
 		public void SetSizeWithCurrentAnchors(Axis axis, float size)
 		{
-			Vector2 parentSize = ParentRect.size;
 			Vector2 d = sizeDelta;
-			if (axis == Axis.Horizontal)
-				d.x = size - parentSize.x * (anchorMax.x - anchorMin.x);
-			else
-				d.y = size - parentSize.y * (anchorMax.y - anchorMin.y);
+			d.x = size - ParentRect.size.x * (anchorMax.x - anchorMin.x);
 			sizeDelta = d;
 		}
 

@@ -25,7 +25,6 @@ namespace UnityEngine
 				Instance();
 				return m_Materials[0];
 			}
-			set { sharedMaterial = value; m_Instanced = true; }
 		}
 
 		public Material[] materials
@@ -56,6 +55,5 @@ namespace UnityEngine
 	public sealed class SpriteRenderer : Renderer
 	{
 		public Sprite sprite { get; set; }
-		public Color color { get; set; } = Color.white;
 	}
 }

@@ -3,8 +3,6 @@ namespace UnityEngine
 {
 	public sealed class Sprite : Object
 	{
-		public Sprite() { }
-
 		public Bounds bounds { get; } = new Bounds(Vector3.zero, new Vector3(1f, 1f, 0f));
 	}
 }

@@ -7,11 +7,7 @@ namespace UnityEngine
 	{
 		readonly byte[] m_Bytes;
 
-		public TextAsset() : this(new byte[0]) { }
-
 		internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
-
-		public byte[] bytes => m_Bytes;
 
 		public string text => Encoding.UTF8.GetString(m_Bytes);
 	}

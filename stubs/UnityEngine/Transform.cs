@@ -18,11 +18,7 @@ namespace UnityEngine
 
 		// --- hierarchy ---
 
-		public Transform parent
-		{
-			get { return m_Parent; }
-			set { SetParent(value, true); }
-		}
+		public Transform parent => m_Parent;
 
 		internal Transform Root
 		{

@@ -6,7 +6,5 @@ namespace UnityEngine
 	public class UnityException : Exception
 	{
 		public UnityException() : base("A Unity Runtime error occurred!") { }
-
-		public UnityException(string message) : base(message) { }
 	}
 }

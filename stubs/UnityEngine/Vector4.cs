@@ -19,10 +19,6 @@ namespace UnityEngine
 				switch (index) { case 0: return x; case 1: return y; case 2: return z; case 3: return w; }
 				throw new IndexOutOfRangeException("Invalid Vector4 index!");
 			}
-			set
-			{
-				switch (index) { case 0: x = value; break; case 1: y = value; break; case 2: z = value; break; case 3: w = value; break; default: throw new IndexOutOfRangeException("Invalid Vector4 index!"); }
-			}
 		}
 
 		public override string ToString() => string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);

@@ -1,28 +1,20 @@
 // Stand-in for UnityEngine.WWW: a real HTTP request (POST when there is a body, else GET) made with
-// System.Net.Http in the background. isDone turns true when it ends; `yield return www` waits until then
-// (as an IEnumerator, MoveNext is true while the request runs).
-using System;
-using System.Collections;
+// System.Net.Http in the background. isDone turns true when it ends (failed or not).
 using System.Collections.Generic;
 using System.Net.Http;
-using System.Text;
 using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	public class WWW : IEnumerator, IDisposable
+	public class WWW
 	{
 		static readonly HttpClient s_Client = new HttpClient();
 
 		volatile bool m_IsDone;
 		byte[] m_Bytes;
-		string m_Error;
-
-		public WWW(string url) : this(url, null, null) { }
 
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
-			this.url = url;
 			Task.Run(async () =>
 			{
 				try
@@ -41,13 +33,7 @@ namespace UnityEngine
 					using (HttpResponseMessage response = await s_Client.SendAsync(request).ConfigureAwait(false))
 					{
 						m_Bytes = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-						if (!response.IsSuccessStatusCode)
-							m_Error = (int)response.StatusCode + " " + response.ReasonPhrase;
 					}
-				}
-				catch (Exception e)
-				{
-					m_Error = e.Message;
 				}
 				finally
 				{
@@ -56,16 +42,7 @@ namespace UnityEngine
 			});
 		}
 
-		public string url { get; }
 		public bool isDone => m_IsDone;
-		/// <summary>Null on success; the failure or the HTTP status otherwise.</summary>
-		public string error => m_IsDone ? m_Error : null;
 		public byte[] bytes => m_IsDone ? m_Bytes ?? new byte[0] : new byte[0];
-		public string text => Encoding.UTF8.GetString(bytes);
-
-		public object Current => null;
-		public bool MoveNext() => !m_IsDone;
-		public void Reset() { }
-		public void Dispose() { }
 	}
 }

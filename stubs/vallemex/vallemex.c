@@ -29,7 +29,7 @@
 #include <unistd.h>
 
 /* Values of the C# enums in src/ValleMex/Enums.cs. */
-enum { RESULT_SUCCESS = 0, RESULT_FAIL = 1, RESULT_ERROR = 2 };
+enum { RESULT_SUCCESS = 0, RESULT_ERROR = 2 };
 
 enum {
     EVENT_GRAPH_CONNECT_COMPLETED = 1,
@@ -338,7 +338,6 @@ const char *ksdk_get_install_id(void)
 /* 0 until signed in. */
 int64_t ksdk_get_core_user_id(void)
 {
-    ensure_data_dir();
     return g_connection_state == CONNECTION_CONNECTED ? g_core_user_id : 0;
 }
 

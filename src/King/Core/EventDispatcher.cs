@@ -17,15 +17,6 @@ namespace King.Core
 			m_Listeners[typeof(T)] = Delegate.Combine(current, listener);
 		}
 
-		public void RemoveListener<T>(Action<T> listener) where T : IGameEvent
-		{
-			Delegate current;
-			if (m_Listeners.TryGetValue(typeof(T), out current))
-			{
-				m_Listeners[typeof(T)] = Delegate.Remove(current, listener);
-			}
-		}
-
 		public void Dispatch<T>(T evt) where T : IGameEvent
 		{
 			Delegate listeners;

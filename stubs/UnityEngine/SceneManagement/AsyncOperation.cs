@@ -9,6 +9,5 @@ namespace UnityEngine
 		internal AsyncOperation() { }
 
 		public bool isDone => m_Done;
-		public float progress => m_Done ? 1f : 0f;
 	}
 }

@@ -1,8 +1,8 @@
 // Stand-in for UnityEngine.SceneManagement.SceneManager. There are no scene files: the host registers, under each
-// scene's name, code that builds the scene's objects (SceneManager.Register, stand-in only; the registration order
-// gives the build index). Loads and unloads are queued and done at the start of the next frame. While a scene builds,
-// new objects belong to it and their Awake/OnEnable wait until it is built; then sceneLoaded is raised. A Single load
-// first destroys the objects of every loaded scene (not those given to DontDestroyOnLoad).
+// scene's name, code that builds the scene's objects (SceneManager.Register, stand-in only). Loads and unloads are
+// queued and done at the start of the next frame. While a scene builds, new objects belong to it and their
+// Awake/OnEnable wait until it is built; then sceneLoaded is raised. A Single load first destroys the objects of
+// every loaded scene (not those given to DontDestroyOnLoad).
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -15,7 +15,6 @@ namespace UnityEngine.SceneManagement
 		{
 			public int Handle;
 			public string Name;
-			public int BuildIndex;
 			public bool Loaded;
 		}
 
@@ -27,7 +26,6 @@ namespace UnityEngine.SceneManagement
 			public AsyncOperation Operation;
 		}
 
-		static readonly List<string> s_BuildOrder = new List<string>();
 		static readonly Dictionary<string, Action> s_Builders = new Dictionary<string, Action>();
 		static readonly Dictionary<int, SceneInfo> s_Infos = new Dictionary<int, SceneInfo>();
 		static readonly List<SceneInfo> s_Loaded = new List<SceneInfo>();
@@ -42,8 +40,6 @@ namespace UnityEngine.SceneManagement
 		/// <summary>Stand-in only: the code that builds the scene of that name (replaces an earlier one).</summary>
 		public static void Register(string name, Action builder)
 		{
-			if (!s_Builders.ContainsKey(name))
-				s_BuildOrder.Add(name);
 			s_Builders[name] = builder;
 		}
 
@@ -99,7 +95,7 @@ namespace UnityEngine.SceneManagement
 			get
 			{
 				if (s_DontDestroy == 0)
-					s_DontDestroy = NewScene("DontDestroyOnLoad", -1).Handle;
+					s_DontDestroy = NewScene("DontDestroyOnLoad").Handle;
 				return s_DontDestroy;
 			}
 		}
@@ -111,16 +107,16 @@ namespace UnityEngine.SceneManagement
 				return s_Building;
 			if (s_Active == 0)
 			{
-				SceneInfo info = NewScene("", -1);
+				SceneInfo info = NewScene("");
 				s_Loaded.Add(info);
 				s_Active = info.Handle;
 			}
 			return s_Active;
 		}
 
-		static SceneInfo NewScene(string name, int buildIndex)
+		static SceneInfo NewScene(string name)
 		{
-			var info = new SceneInfo { Handle = s_NextHandle++, Name = name, BuildIndex = buildIndex, Loaded = true };
+			var info = new SceneInfo { Handle = s_NextHandle++, Name = name, Loaded = true };
 			s_Infos[info.Handle] = info;
 			return info;
 		}
@@ -155,7 +151,7 @@ namespace UnityEngine.SceneManagement
 				foreach (SceneInfo loaded in s_Loaded.ToArray())
 					Unload(loaded);
 			}
-			SceneInfo info = NewScene(name, s_BuildOrder.IndexOf(name));
+			SceneInfo info = NewScene(name);
 			info.Loaded = false;
 			s_Loaded.Add(info);
 			if (mode == LoadSceneMode.Single || s_Active == 0)

@@ -1,14 +1,10 @@
-// Stand-in for UnityEngine.UI.BaseMeshEffect, Shadow and Outline (Unity 5.5): the effect colour is
+// Stand-in for UnityEngine.UI.Outline (Unity 5.5; a Shadow mesh effect there): the effect colour is
 // kept; nothing is drawn.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	public abstract class BaseMeshEffect : UIBehaviour
-	{
-	}
-
-	public class Shadow : BaseMeshEffect
+	public class Outline : UIBehaviour
 	{
 		private Color m_EffectColor = new Color(0f, 0f, 0f, 0.5f);
 
@@ -17,9 +13,5 @@ namespace UnityEngine.UI
 			get { return m_EffectColor; }
 			set { m_EffectColor = value; }
 		}
-	}
-
-	public class Outline : Shadow
-	{
 	}
 }
