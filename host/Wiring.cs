@@ -279,10 +279,19 @@ namespace Host
 			}
 		}
 
-		/// <summary>The live, active object so named (a path "a/b" is allowed).</summary>
+		/// <summary>The live, active object so named (a path "a/b" is allowed; "NAME[2]" is the second of the active
+		/// siblings so named, in the hierarchy's order, as the editor's hierarchy window lists them).</summary>
 		public static GameObject Find(string name)
 		{
-			GameObject go = GameObject.Find(name);
+			int open = name.EndsWith("]") ? name.LastIndexOf('[') : -1;
+			GameObject go = GameObject.Find(open > 0 ? name.Substring(0, open) : name);
+			if (go != null && open > 0 && go.transform.parent is Transform parent)
+			{
+				string own = go.name;
+				int index = int.Parse(name.Substring(open + 1, name.Length - open - 2));
+				go = Enumerable.Range(0, parent.childCount).Select(i => parent.GetChild(i).gameObject)
+					.Where(c => c.name == own && c.activeInHierarchy).ElementAtOrDefault(index - 1);
+			}
 			if (go == null)
 				Console.WriteLine("[host] no active object named " + name);
 			return go;

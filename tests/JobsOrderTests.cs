@@ -4,9 +4,9 @@ using Newtonsoft.Json.Linq;
 using Xunit;
 
 // Order jobs through the host's start (J15 an order for a checked-in guest, J16 the bellhop's delivery, J17 the
-// reward, bonus bar and mystery box, J18 refresh and recovery, J19 gems for missing items). Floor 1 comes from the
-// game's own cheat; room 1's unlock, its bed and the inventory are set in the save the next start loads, and the
-// tutorial's telegram checks the guest in.
+// reward, bonus bar and mystery box, J18 refresh and recovery, J19 gems for missing items, J30 the level-up a reward
+// brings). Floor 1 comes from the game's own cheat; room 1's unlock, its bed and the inventory are set in the save
+// the next start loads, and the tutorial's telegram checks the guest in.
 public class JobsOrderTests : IDisposable
 {
 	readonly string m_DataFolder = Path.Combine(Path.GetTempPath(), "jobs-order-" + Guid.NewGuid().ToString("N"));
@@ -53,13 +53,16 @@ public class JobsOrderTests : IDisposable
 	{
 		// Bread and eggs: the second tutorial order's items.
 		string first = Prepare(1, 2, "{ \"3\": 1, \"2\": 1 }");
+		// 10 XP short of level 2: the reward's XP levels the player up.
+		EditSave("ProgressionModel", p => p["m_Xp"] = 10);
 		string output = HostProcess.Run(m_DataFolder, "click TelegramController GeneratePredefineTelegram", "click telegramButton",
 			"click TelegramPopup(Clone) checkInClicked", "wait 1",
 			"click RoomServiceStatusUI(Clone) onOrderStatusClicked", "wait 1", "click RoomServiceOverlay onDeliveryClicked",
 			"click RoomServiceOverlay RefreshOrder", "click DeleteRefreshPopup(Clone) onConfirm", "wait 1",
 			"click RoomServiceStatusUI(Clone) onOrderStatusClicked", "wait 1", "click RoomServiceOverlay onRecoveryClicked",
 			"click RoomServiceOverlay onDeliveryClicked", "wait 8",
-			"click RoomServiceStatusUI(Clone) onRewardStatusClicked", "wait 3", "click MysteryBox", "wait 1", "pause", "quit");
+			"click RoomServiceStatusUI(Clone) onRewardStatusClicked", "wait 3", "click MysteryBox", "wait 1",
+			"click LevelUpPopup(Clone) DismissPopup", "wait 1", "pause", "quit");
 
 		// J15: the check-in gives the guest the first tutorial order.
 		Assert.Contains("[Orders] Using predefined order", output);
@@ -77,8 +80,11 @@ public class JobsOrderTests : IDisposable
 		Assert.Contains("\n37051 ", Analytics); // OrderComplete
 		// J17: its coins and XP, a new order for the slot, and the third order served opens the bonus box (gems).
 		Assert.Contains("ORDERED_FILLED", output);
-		Assert.Equal(500 + 25, (int)Save("Currency")["m_SoftCurrency1"]);
-		Assert.Equal(10, (int)Save("ProgressionModel")["m_Xp"]);
+		Assert.Equal(20, (int)Save("ProgressionModel")["m_Xp"]);
+		// J30: level 2's coins are credited at once; its popup waits in the presentation queue behind the bonus
+		// bar's sequence (the mystery box) and closes (the host's "no" line would say it was never shown).
+		Assert.Equal(2, (int)Save("ProgressionModel")["m_CurrentLevel"]);
+		Assert.Equal(500 + 25 + 100, (int)Save("Currency")["m_SoftCurrency1"]);
 		JToken slot = Save("OrderManagerModel")["orderSlots"]["0"];
 		Assert.Equal(3, (int)slot["order"]["uniqueId"]);
 		Assert.False((bool)slot["isDelivered"]);

@@ -5,7 +5,8 @@ using Xunit;
 
 // Production jobs through the host's start: J23 opening the village's concierge book and a mill, J20 dragging a
 // recipe onto a slot, J21 collecting and speeding up, J24 building a mill and finishing its construction, J22
-// unlocking a mill slot and a book page. Products (CSV/products): 1 wheat (30 s) and 2 eggs (45 s).
+// unlocking a mill slot (the serial mill's for gems, the parallel one's for coins) and a book page. Products
+// (CSV/products): 1 wheat (30 s) and 2 eggs (45 s).
 public class JobsProductionTests : IDisposable
 {
 	readonly string m_DataFolder = Path.Combine(Path.GetTempPath(), "jobs-production-" + Guid.NewGuid().ToString("N"));
@@ -81,5 +82,27 @@ public class JobsProductionTests : IDisposable
 		Assert.Contains("\"BuildMillSpeedup\"", analytics);
 		Assert.Contains("\"SerialMillSlotUnlocked\"", analytics);
 		Assert.DoesNotContain("[Exception]", output);
+	}
+
+	[Fact]
+	public void TheParallelMillBuiltAtLevel2TakesCoinsForItsSlotAndStartsACakeFromTheInventory()
+	{
+		// Level 2 opens the parallel kitchen, the menu's second item; its cake takes a wheat and an egg.
+		string first = HostProcess.Run(m_DataFolder, "click CheatsManager LevelUp 1", "pause", "quit");
+		File.WriteAllText(Path.Combine(m_DataFolder, "SaveGames", "Player", "Inventory.json"), "{ \"inventoryItems\": { \"1\": 1, \"2\": 1 } }");
+		string output = HostProcess.Run(m_DataFolder, "wait 2", "click buildMillsButton", "wait 1",
+			"drag m_ItemPrefab(Clone)[2] Slot1", "wait 1",
+			"tap parallel_kitchen(Clone)", "wait 1", "click UnlockMillsPopup(Clone) CallDelegate", "wait 1",
+			"tap parallel_kitchen(Clone)", "wait 1", "click MillSlot1 HandleUpgradeButtonClick",
+			"drag Root/Recipe0/RecipeItem MillSlot0", "click parallel_kitchen_view(Clone)/m_CloseButton onClose", "pause", "quit");
+
+		Assert.Equal("UNLOCKED", (string)Save("UnlockRoomManager")["proxies"]["PARALLEL_MILL1"]["currentState"]);
+		Assert.Equal(2, (int)Save("ProgressionModel")["m_MillData"]["parallel_kitchen1"]["slotCount"]);
+		// 600 coins at level 2, less the mill's 200 and its second slot's 100 (mills_parallel).
+		Assert.Equal(300, (int)Save("Currency")["m_SoftCurrency1"]);
+		Assert.Equal(5, (int)Save("Refinements")["parallel_kitchen_0"]["m_ProductId"]);
+		Assert.Equal(0, (int)Save("Inventory")["inventoryItems"]["2"]);
+		Assert.DoesNotContain("[Exception]", first + output);
+		Assert.DoesNotContain("[host] no ", output);
 	}
 }
