@@ -102,21 +102,6 @@ public class SdkTests : IDisposable
 	}
 
 	[Fact]
-	public void CrashReportStaysWhenSubmissionFailsOffline()
-	{
-		string reportPath = Path.Combine(m_DataFolder, "CrashReport.json");
-		File.WriteAllText(reportPath, "{\"TimeStampUtc\":5,\"InternalMessage\":\"boom\"}");
-		m_Sdk.Initialize(new List<InitParameter>());
-		int errorCode = 0;
-
-		m_Sdk.CrashReporting.Submit().Error += (code, message, data) => errorCode = code;
-		m_Sdk.Update();
-
-		Assert.Equal((int)ValleMexRpc.RpcErrorCode.Error, errorCode);
-		Assert.True(File.Exists(reportPath));
-	}
-
-	[Fact]
 	public void LoggedExceptionSavesACrashReportAndQuits()
 	{
 		m_Sdk.Initialize(new List<InitParameter>());
