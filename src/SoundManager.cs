@@ -66,12 +66,19 @@ public class SoundManager : MonoBehaviour
 	{
 	}
 
-	/// <summary> Nothing plays here, so there is nothing to mute. </summary>
+	/// <summary> The sound effects' mute, as the settings toggle last set it. </summary>
+	public bool soundMuted { get; private set; }
+
+	/// <summary> The music's mute, as the settings toggle last set it. </summary>
+	public bool musicMuted { get; private set; }
+
 	public void MuteSound(bool mute)
 	{
+		soundMuted = mute;
 	}
 
 	public void MuteMusic(bool mute)
 	{
+		musicMuted = mute;
 	}
 }

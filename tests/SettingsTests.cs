@@ -58,6 +58,7 @@ public class SettingsTests : IDisposable
 		toggle.toggle.isOn = true;
 		toggle.toggle.isOn = false;
 		Assert.True(toggle.offState.activeSelf);
+		Assert.True(SoundManager.Instance.soundMuted);
 
 		// A new session reads the preference back from the data folder.
 		Engine.Reset();
