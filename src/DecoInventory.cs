@@ -145,6 +145,7 @@ public class DecoInventory {
     }
 
     public static void Load() {
+        Persister.Reset(DecoInventory.Instance);
         Persister.Load(DECO_INVENTORY_FILE_NAME, DecoInventory.Instance);
         // The set has to be rebuilt from the loaded list; until that happens HasUnlockedGuestDeco
         // sees only what was there before.

@@ -212,6 +212,7 @@ public class GameLoop : MonoBehaviour, ISceneController
 		// The wait is always one second; the delay parameter is not used here.
 		yield return new WaitForSeconds(1f);
 		playerDataManager.LoadPlayerData();
+		DecoInventory.Instance.ResetAllDecoUsedQuantity();
 		RebuildHotel();	// We cant have recycled rooms npc needs the same id as the self. 
 		yield return new WaitForSeconds(0.5f);
 		hudManager.SetHUDElementsVisibilityMode(HUDElementsVisibilityManager.VisibilityMode.ALL_VISIBLE);

@@ -80,6 +80,12 @@ public static class Persister
 		Populate(json, target);
 	}
 
+	/// <summary> Sets the saved members of an object back to those of a new object of its type. </summary>
+	public static void Reset(object target)
+	{
+		Populate(JsonConvert.SerializeObject(Activator.CreateInstance(target.GetType(), true), s_Settings), target);
+	}
+
 	/// <summary>
 	/// Fills the object from the bundled TextAsset "template/id" under Resources, in the save file's
 	/// format. A missing template leaves the object as it is.

@@ -109,6 +109,8 @@ public class ProgressionModel
 	}
 
 	public static void Load() {
+		// Without a save the player starts anew, not from what was loaded before (the NPC's hotel).
+		Persister.Reset(Instance);
 		Persister.Load(PROGRESSION_MODEL_FILE_NAME, Instance);
 		Instance.Initialize();
 	}

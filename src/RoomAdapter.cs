@@ -79,12 +79,18 @@ public abstract class RoomAdapter : MonoBehaviour, IRoomController
 	{
 		DestroyAllDecos();
 		m_Level = data.roomLevel;
+		// The player's wallpaper and decorations count as used again (GameLoop reset the counts); an NPC's leave the stock alone.
+		bool countUsed = PlayerDataManager.instance.IsPlayer();
 
 		PaintingManager paintingManager = GetComponent<PaintingManager>();
 		if (paintingManager)
 		{
 			string textureName = 0 < data.wallpaperTypeId ? DecoStaticData.GetPaintingTextureNameFromTypeId(data.wallpaperTypeId) : null;
 			paintingManager.Initialize(null == textureName ? null : Resources.Load<Texture2D>(textureName));
+			if (countUsed && null != textureName)
+			{
+				DecoInventory.Instance.UseDeco(data.wallpaperTypeId);
+			}
 		}
 
 		if (null != data.decos && null != data.decos.proxy)
@@ -99,6 +105,10 @@ public abstract class RoomAdapter : MonoBehaviour, IRoomController
 				deco.transform.SetParent(roomTransform, false);
 				deco.transform.localPosition = pair.Value.position;
 				m_Decos.Add(deco);
+				if (countUsed)
+				{
+					DecoInventory.Instance.UseDeco(pair.Value.typeId);
+				}
 			}
 		}
 

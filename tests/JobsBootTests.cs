@@ -40,11 +40,15 @@ public class JobsBootTests : IDisposable
 	public void NpcVisitLoadsTheTemplateHotelWithoutSavingItAndReturnsHome()
 	{
 		string output = HostProcess.Run(m_DataFolder, "wait 2", "click GameLoop VisitNPC true", "wait 2.5", "click GameLoop SaveGame",
-			"click GameLoop VisitSelf true", "wait 3", "click CheatsManager LoadNpcHotel", "wait 1.5", "quit");
+			"click GameLoop VisitSelf true", "wait 3", "where Room1", "click CheatsManager LoadNpcHotel", "wait 1.5", "quit");
 
 		Assert.Contains("FTUE dispatch event = VISITED_NPC", output);
 		Assert.Contains("Do not Save when Player is not the data owner.", output);
 		Assert.Contains("FTUE dispatch event = VISITED_PLAYER", output);
+		// A new save comes home to its own hotel, without the NPC's floors.
+		Assert.Contains("no active object named Room1", output);
+		Assert.DoesNotContain("Trying to get room for ID which does not exist", output);
+		Assert.DoesNotContain("\"UNLOCKABLE\"", File.ReadAllText(Path.Combine(m_DataFolder, "SaveGames", "Player", "UnlockRoomManager.json")));
 		// Home again, and rebuilt once more by the cheat's scene reload.
 		Assert.Equal(3, output.Split("HotelManager.Initialize()").Length - 1);
 		Assert.DoesNotContain(Directory.GetFiles(Path.Combine(m_DataFolder, "SaveGames", "Player")), f => File.ReadAllText(f).Contains("Hilltop Inn"));

@@ -70,6 +70,10 @@ public class JobsDecoTests : IDisposable
 		Assert.Contains("HOTEL_STAR_UP", output);
 		Assert.Contains("NEWSPAPER_ANIMATION_COMPLETED", output);
 		Assert.Contains("\"m_HighestHotelStarRating\": 1,", Save("ProgressionModel"));
+
+		// After a restart the bed in the room still counts as used: one more bed of each type makes two, one of them used.
+		Run(new[] { "wait 2", "click CheatsManager AddDecoOfAllTypes 1", "pause", "quit" });
+		Assert.Contains("\"1\": {\n      \"total\": 2,\n      \"used\": 1", Save("DecoInventory").Replace("\r", ""));
 	}
 
 	[Fact]
@@ -83,6 +87,12 @@ public class JobsDecoTests : IDisposable
 		Assert.Contains(",1,3,\"Buy\",\"NA\",40,0,0]", File.ReadAllText(Path.Combine(m_DataFolder, "analytics.log")));
 		Assert.Contains("\"m_SoftCurrency1\": 360,", Save("Currency"));
 		Assert.Contains("\"wallpaperTypeId\": 3,", Save("HotelManager"));
+
+		// After a restart the painted wallpaper still counts as used, so painting it again buys another.
+		Run(new[] { "wait 2", "tap Room1", "wait 2", "drag deco_inventory-1 Wall2", "wait 0.5",
+			"click DecoWallpaperPlacementWidget(Clone) ClickConfirm", "wait 1", "pause", "quit" });
+		Assert.Contains("\"m_SoftCurrency1\": 320,", Save("Currency"));
+		Assert.DoesNotContain("PlaceExisting", File.ReadAllText(Path.Combine(m_DataFolder, "analytics.log")));
 	}
 
 	[Fact]

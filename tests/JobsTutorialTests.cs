@@ -4,7 +4,7 @@ using Newtonsoft.Json.Linq;
 using Xunit;
 
 // Tutorial, hint and cut scene jobs through the host's start: J36 the tutorial scene the tutorials table names,
-// J37 a hint from its button, J38 a cut scene from the cheats panel.
+// J37 a hint from its button (hint 2, and hint 1 followed through its order), J38 a cut scene from the cheats panel.
 public class JobsTutorialTests : IDisposable
 {
 	readonly string m_DataFolder = Path.Combine(Path.GetTempPath(), "jobs-tutorial-" + Guid.NewGuid().ToString("N"));
@@ -44,8 +44,30 @@ public class JobsTutorialTests : IDisposable
 		Assert.DoesNotContain("[Exception]", first);
 
 		// The next start skips the scene that is done.
-		string second = HostProcess.Run(m_DataFolder, "wait 2", "quit");
+		string second = HostProcess.Run(m_DataFolder, "wait 2", "click CheatsManager UnlockFloor", "pause", "quit");
 		Assert.DoesNotContain("Beginning scene", second);
 		Assert.DoesNotContain("[Exception]", second);
+
+		// J37, hint 1: with room 1 bought and furnished and the first order's two wheat held, the checked-in guest's
+		// order fires the hint, which ends when the order is shown; the delivery and its reward go on after it.
+		string folder = Path.Combine(m_DataFolder, "SaveGames", "Player");
+		JObject rooms = JObject.Parse(File.ReadAllText(Path.Combine(folder, "UnlockRoomManager.json")));
+		rooms["proxies"]["GUEST_ROOM1"]["currentState"] = "UNLOCKED";
+		File.WriteAllText(Path.Combine(folder, "UnlockRoomManager.json"), rooms.ToString());
+		JObject hotel = JObject.Parse(File.ReadAllText(Path.Combine(folder, "HotelManager.json")));
+		hotel["proxies"]["1"]["roomLevel"] = 1;
+		hotel["proxies"]["1"]["decos"]["proxy"]["1"] = new JObject { ["instanceId"] = 1, ["typeId"] = 1, ["roomId"] = 1 };
+		File.WriteAllText(Path.Combine(folder, "HotelManager.json"), hotel.ToString());
+		File.WriteAllText(Path.Combine(folder, "Inventory.json"), "{ \"inventoryItems\": { \"1\": 2 } }");
+		string third = HostProcess.Run(m_DataFolder, "wait 2", "click TelegramController GeneratePredefineTelegram", "click telegramButton",
+			"click TelegramPopup(Clone) checkInClicked", "wait 3", "click hintButton", "wait 1", "click DialogueActorLeft(Clone) advanceDialogue",
+			"click RoomServiceStatusUI(Clone) onOrderStatusClicked", "wait 1", "click RoomServiceOverlay onDeliveryClicked", "wait 8",
+			"click RoomServiceStatusUI(Clone) onRewardStatusClicked", "wait 1", "pause", "quit");
+		Assert.Contains("Hint 1 completed!", third);
+		Assert.Contains("Clear hint!", third);
+		Assert.Contains("ORDERED_FILLED", third);
+		Assert.Equal(1, (int)HintSave()["numberFacts"]["hint1_triggered_times"]);
+		Assert.DoesNotContain("[Exception]", third);
+		Assert.DoesNotContain("[host] no ", third);
 	}
 }

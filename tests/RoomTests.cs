@@ -33,6 +33,7 @@ public class RoomTests : IDisposable
 		Currency.StaticClean();
 		Inventory.StaticClean();
 		Inventory.StaticInit();
+		DecoInventory.StaticInit();
 		GuestRoom.ClearRoomControllers();
 	}
 

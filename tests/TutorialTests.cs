@@ -143,8 +143,8 @@ public class TutorialTests : IDisposable
 		Assert.Equal(new List<string> { TextManager.Instance.GetText("hint_1_line_1") }, TapThroughDialogues());
 		Assert.DoesNotContain(TutorialEventHandler.TutorialEvent.HINTSYSTEM_COMPLETED, m_Events);
 
-		// The last step waits for the order to be filled.
-		TutorialEventHandler.Dispatch(TutorialEventHandler.TutorialEvent.ORDERED_FILLED);
+		// The last step waits for the order to be shown, while it can still be filled.
+		TutorialEventHandler.Dispatch(TutorialEventHandler.TutorialEvent.ORDER_DESC_SHOWED);
 		Assert.Contains(TutorialEventHandler.TutorialEvent.HINTSYSTEM_COMPLETED, m_Events);
 		Assert.Equal(0, HintSystem.GetTrackerInfo().hintId);
 		Assert.True(HintSystem.Blackboard.FactExistsAsNumber("hint1_shown_time"));
