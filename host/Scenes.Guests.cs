@@ -1,9 +1,9 @@
 // The guests' prefabs, as their prefab files hold them: each guest's character (guests prefab_name: a tappable
 // collider, its CharacterManager with the speech-bubble anchor and prefab, a sprite), the speech bubble's inspector
-// values, and the two containers the code places a character in (guest_checkin_container with its animator,
+// values, and the two containers the code places a character in (guest_checkin_container with its checkout clip,
 // character_spawn_room_local with the child the character stands in). Set on the prefab templates themselves, so
-// every copy has them. The tap event's persistent listener (CharacterManager.HandleTap) and the speech bubble's
-// (DialogueController.HandleTap) are played by `click NAME HandleTap`.
+// every copy has them. The tap event's persistent listener calls CharacterManager.HandleTap (PrefabListener); the
+// speech bubble's (DialogueController.HandleTap) is played by `click NAME HandleTap`.
 using System;
 using System.IO;
 using System.Linq;
@@ -39,6 +39,7 @@ namespace Host
 				collider.center = new Vector3(0f, 1f, 0f);
 				Fill(Add(guest, "TappableComponent"));
 				Component character = Add(guest, "CharacterManager");
+				PrefabListener(guest, character, "HandleTap");
 				Transform anchor = AssetChild(guest, "SpeechBubbleAnchor").transform;
 				anchor.localPosition = new Vector3(0f, 2.5f, 0f);
 				Set(character, "SpeechBubbleAnchor", anchor);
@@ -46,9 +47,15 @@ namespace Host
 				Add<SpriteRenderer>(AssetChild(guest, "Sprite"));
 			}
 
+			// The checkout plays the container's clip when its animator is switched on; the clip's last frame raises
+			// AnimEventsController.TriggerEvent(2), which removes the guest.
 			GameObject container = Resources.Load<GameObject>("guest_checkin_container");
-			Add<Animator>(container).enabled = false;
-			Add(container, "AnimEventsController");
+			if (Comp(container, typeof(AnimationClipEvent)) == null)
+			{
+				Add<Animator>(container).enabled = false;
+				Add(container, "AnimEventsController");
+				Clip(container.GetComponent<Animator>(), "TriggerEvent", playOnEnable: true, intParameter: 2);
+			}
 			GameObject roomSpawn = Resources.Load<GameObject>("character_spawn_room_local");
 			if (roomSpawn.transform.childCount == 0)
 				AssetChild(roomSpawn, "Character");

@@ -88,7 +88,8 @@ namespace Host
 
 		/// <summary>The animator plays a clip of ClipLength seconds whose last frame calls the method on the
 		/// receiver (by default, as an animation event does, on the animator's own object), see AnimationClipEvent.</summary>
-		static Animator Clip(Animator animator, string method, Component receiver = null, bool playOnEnable = false, string state = null)
+		static Animator Clip(Animator animator, string method, Component receiver = null, bool playOnEnable = false, string state = null,
+			int intParameter = 0)
 		{
 			AnimationClipEvent clip = animator.gameObject.AddComponent<AnimationClipEvent>();
 			clip.playOnEnable = playOnEnable;
@@ -96,18 +97,21 @@ namespace Host
 			clip.animator = animator;
 			clip.method = method;
 			clip.receiver = receiver;
+			clip.intParameter = intParameter;
 			return animator;
 		}
 	}
 
 	/// <summary>The engine's part of an animator's clip: it plays from the start when the game plays the animator at
 	/// time 0, or (playOnEnable) when the animator is switched on; at its last frame it raises the clip's animation
-	/// event: the method on the receiver, else on the components of the animator's object.</summary>
+	/// event: the method on the receiver, else on the components of the animator's object; a method taking an int
+	/// gets the event's int parameter.</summary>
 	sealed class AnimationClipEvent : MonoBehaviour
 	{
 		public Animator animator;
 		public string method;
 		public Component receiver;
+		public int intParameter;
 		public bool playOnEnable;
 		/// <summary>The animator state whose clip this is; null: whatever state plays.</summary>
 		public string state;
@@ -136,6 +140,8 @@ namespace Host
 			{
 				if (c.GetType().GetMethod(method, System.Type.EmptyTypes) != null)
 					Call(c, method);
+				else if (c.GetType().GetMethod(method, new[] { typeof(int) }) != null)
+					Call(c, method, intParameter);
 			}
 		}
 	}

@@ -210,6 +210,30 @@ namespace Host
 			button.onClick.AddListener(() => action());
 		}
 
+		/// <summary>A prefab's persistent listener: the object's Button click, else its TappableComponent's tap, calls
+		/// the method on the receiver. Instantiate points the receiver at the copy's own component; runtime listeners
+		/// are not copied, so each copy adds its own as it wakes.</summary>
+		public static void PrefabListener(GameObject go, Component receiver, string method)
+		{
+			var listener = go.AddComponent<Listener>();
+			listener.receiver = receiver;
+			listener.method = method;
+		}
+
+		sealed class Listener : MonoBehaviour
+		{
+			public Component receiver;
+			public string method;
+
+			void Awake()
+			{
+				if (GetComponent<UnityEngine.UI.Button>() is UnityEngine.UI.Button button)
+					button.onClick.AddListener(() => Call(receiver, method));
+				else if (Get(Comp(gameObject, "TappableComponent"), "m_OnTappedEvent") is UnityEngine.Events.UnityEvent<GameObject> tapped)
+					tapped.AddListener(_ => Call(receiver, method));
+			}
+		}
+
 		/// <summary>Calls a public method of a game component, as a persistent listener does.</summary>
 		public static void Call(Component target, string method, params object[] args)
 		{

@@ -34,7 +34,8 @@ public class JobsGuestTests : IDisposable
 		Assert.Contains("Next telegram in = 60 seconds.", first);
 
 		// The next start catches up on the requests due while away: one guest of floor 1 arrives and queues.
-		string second = HostProcess.Run(m_DataFolder, "click guest_1(Clone) HandleTap", "pause", "quit");
+		// A finger tap on the queued guest opens its telegram.
+		string second = HostProcess.Run(m_DataFolder, "wait 2", "tap guest_1(Clone)", "pause", "quit");
 		Assert.Contains("[Telegram] Telegram generated = 1", second);
 		Assert.Contains("TELEGRAM_ARRIVED", second);
 		Assert.Contains("TELEGRAM_OPENED", second);
@@ -70,10 +71,12 @@ public class JobsGuestTests : IDisposable
 		EditSave("HotelManager", h => h["proxies"]["1"]["decos"]["proxy"]["1"] = new JObject { ["instanceId"] = 1, ["typeId"] = 1, ["roomId"] = 1 });
 		string accepted = HostProcess.Run(m_DataFolder, "click telegramButton", "click TelegramPopup(Clone) checkInClicked", "wait 10",
 			"click Hotel ForceGuestCheckOut 1", "click RoomServiceStatusUI(Clone) onCheckoutStatusClicked",
-			"click ThankYouNotePopup(Clone) onCheckOutClicked", "pause", "quit");
+			"click ThankYouNotePopup(Clone) onCheckOutClicked", "wait 1.5", "where guest_1(Clone)", "pause", "quit");
 		Assert.Contains("GUEST_CHECKEDIN", accepted);
 		Assert.Contains("GUEST_ENTERS_ROOM", accepted);
 		Assert.Contains("GUEST_CHECKOUT_COMPLETED", accepted);
+		// The checkout clip's last frame removes the guest.
+		Assert.Contains("[host] no active object named guest_1(Clone)", accepted);
 		Assert.Contains("\"GuestRoomContractReward\"", File.ReadAllText(Path.Combine(m_DataFolder, "analytics.log")));
 		Assert.Equal(500 + 50, (int)JObject.Parse(File.ReadAllText(SaveFile("Currency")))["m_SoftCurrency1"]);
 		Assert.Empty(JObject.Parse(File.ReadAllText(SaveFile("GuestRoom")))["guestRooms"]);
