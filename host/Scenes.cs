@@ -20,7 +20,7 @@ namespace Host
 		const float FloorHeight = 4f;
 
 		/// <summary>Guest rooms by floor, as their ids stand in the room data (guest_rooms room_id).</summary>
-		static readonly int[][] s_RoomsByFloor = { new int[0], new[] { 1, 2 }, new[] { 3 } };
+		static readonly int[][] s_RoomsByFloor = { new int[0], new[] { 1, 2 }, new[] { 3, 4 } };
 
 		const int BasementSlots = 4;
 		const int QueuePositions = 6;

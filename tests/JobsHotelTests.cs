@@ -3,7 +3,7 @@ using System.IO;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-// Hotel jobs through the host's start: J9 expanding the hotel (floor 1), J7 unlocking a guest room with coins, J6
+// Hotel jobs through the host's start: J9 expanding the hotel (floors 1 and 2), J7 unlocking a guest room with coins, J6
 // entering and leaving it, J8 upgrading it, J5 the hotel view's pan and pinch, J10 the overview screen. Coins and the
 // player level are set in the save the next start loads.
 public class JobsHotelTests : IDisposable
@@ -73,7 +73,23 @@ public class JobsHotelTests : IDisposable
 		Assert.Equal(2, (int)Save("HotelManager")["proxies"]["1"]["roomLevel"]);
 		Assert.Equal(200, (int)Save("Currency")["m_SoftCurrency1"]);
 
-		Assert.DoesNotContain("[Exception]", first + refused + unlocked + upgraded);
+		// J9 again: floor 2 asks for level 3, 500 coins and a hotel star (a bed in room 1, whose star-up popup shows
+		// first); it holds rooms 3 and 4, and the camera pans to its second room.
+		progression["m_CurrentLevel"] = 3;
+		File.WriteAllText(file, progression.ToString());
+		SetCoins(500);
+		file = Path.Combine(m_DataFolder, "SaveGames", "Player", "HotelManager.json");
+		JObject hotel = JObject.Parse(File.ReadAllText(file));
+		hotel["proxies"]["1"]["decos"]["proxy"]["1"] = new JObject { ["instanceId"] = 1, ["typeId"] = 1, ["roomId"] = 1 };
+		File.WriteAllText(file, hotel.ToString());
+		string floorTwo = HostProcess.Run(m_DataFolder, "wait 2", "click PopUpController DismissPopup", "wait 1", "tap ExpandIcon",
+			"click HotelExpansionPopup(Clone) ClickUpgrade", "wait 3", "where Main Camera", "pause", "quit");
+		Assert.Equal(2, (int)Save("ProgressionModel")["m_CurrentHotelLevel"]);
+		Assert.DoesNotContain("Did not find RoomController", floorTwo);
+		Assert.Contains("Main Camera at (3, 10, -40)", floorTwo);
+		Assert.Equal("UNLOCKABLE", (string)Save("UnlockRoomManager")["proxies"]["GUEST_ROOM4"]["currentState"]);
+
+		Assert.DoesNotContain("[Exception]", first + refused + unlocked + upgraded + floorTwo);
 	}
 
 	[Fact]
