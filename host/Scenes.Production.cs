@@ -1,6 +1,6 @@
 // Production (J20-J24): the village house's unlock and camera pose, and the mill prefabs the basement builds from
 // (mills_serial / mills_parallel prefab_name): the mill with its unlock, touch and view controller prefab, whose
-// slots, drop targets and recipe menu are wired as the prefab holds them.
+// slots, their buy buttons, drop targets and recipe menu are wired as the prefab holds them.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -103,6 +103,10 @@ namespace Host
 				GameObject slot = AssetChild(view, "MillSlot" + i);
 				Component slotController = Add(slot, serial ? "ChefSlotController" : "CookSlotController");
 				Fill(slotController);
+				// The buy button sits in the group the slot shows while it can be bought (m_UnlockStateGroups by UnlockState).
+				GameObject buy = AssetChild(((GameObject[])Get(slotController, "m_UnlockStateGroups"))[2], "UpgradeButton");
+				Add<UnityEngine.UI.Button>(buy);
+				PrefabListener(buy, slotController, "HandleUpgradeButtonClick");
 				slots.Add(slotController);
 				Component target = Add(slot, "SlotDragTarget");
 				Set(target, "m_SlotIndex", i);

@@ -521,7 +521,7 @@ namespace Host
 		const int VillagePages = 2, SlotsPerPage = 4, MenuItems = 12, BaseProducts = 2;
 
 		/// <summary>The village workstation prefab: the book's head-chef pages with their production slots and drop
-		/// targets (slot1..8 of mills_base), and the station's recipe menu.</summary>
+		/// targets (slot1..8 of mills_base) and unlock button, and the station's recipe menu.</summary>
 		static void VillageView(GameObject view, Component village)
 		{
 			Component queue = Comp(view, "MillSlotQueueController");
@@ -552,6 +552,10 @@ namespace Host
 				Set(pageController, "m_SlotControllers", slots);
 				Set(pageController, "m_SlotDragTargets", targets);
 				Fill(pageController);
+				// The page's unlock button, in the group it shows while it can be unlocked.
+				GameObject unlock = AssetChild((GameObject)Get(pageController, "m_AddPageGroup"), "UnlockButton");
+				Add<UnityEngine.UI.Button>(unlock);
+				PrefabListener(unlock, pageController, "OnUnlockButtonPress");
 				pages.Add(pageController);
 			}
 			Set(queue, "m_HeadChefPageControllers", pages);

@@ -23,6 +23,8 @@ public class JobsProductionTests : IDisposable
 
 	string Analytics() => File.ReadAllText(Path.Combine(m_DataFolder, "analytics.log"));
 
+	static int CountOf(string text, string part) => text.Split(part).Length - 1;
+
 	[Fact]
 	public void TheVillageBookOpensAndARecipeDroppedOnASlotStartsItsProductAndTheTradingPostShowsItsPopup()
 	{
@@ -67,11 +69,14 @@ public class JobsProductionTests : IDisposable
 			// Under construction: the mill's popup offers the gem speed-up; the next touch finishes it.
 			"tap serial_kitchen(Clone)", "wait 1", "click UnlockMillsPopup(Clone) CallDelegate", "wait 1",
 			"tap serial_kitchen(Clone)", "click serial_kitchen_view(Clone)/m_CloseButton onClose", "wait 1",
-			"tap serial_kitchen(Clone)", "wait 1", "click MillSlot1 HandleUpgradeButtonClick",
-			"click serial_kitchen_view(Clone)/m_CloseButton onClose", "wait 1",
-			// The book's second page opens at level 2.
-			"click CheatsManager LevelUp 1", "click Page2 OnUnlockButtonPress", "pause", "quit");
+			// The second slot and the book's second page open at level 2: at level 1 their buttons are hidden.
+			"tap serial_kitchen(Clone)", "wait 1", "click MillSlot1/m_UnlockStateGroups2/UpgradeButton",
+			"click Page2/m_AddPageGroup/UnlockButton", "click CheatsManager LevelUp 1",
+			"click MillSlot1/m_UnlockStateGroups2/UpgradeButton", "click serial_kitchen_view(Clone)/m_CloseButton onClose", "wait 1",
+			"click Page2/m_AddPageGroup/UnlockButton", "pause", "quit");
 
+		Assert.Equal(1, CountOf(output, "[host] no active object named MillSlot1/m_UnlockStateGroups2/UpgradeButton"));
+		Assert.Equal(1, CountOf(output, "[host] no active object named Page2/m_AddPageGroup/UnlockButton"));
 		Assert.Equal("UNLOCKED", (string)Save("UnlockRoomManager")["proxies"]["SERIAL_MILL1"]["currentState"]);
 		Assert.Contains("FTUE dispatch event = EXITED_PREP_KITCHEN", output);
 		JObject progression = Save("ProgressionModel");
@@ -93,7 +98,7 @@ public class JobsProductionTests : IDisposable
 		string output = HostProcess.Run(m_DataFolder, "wait 2", "click buildMillsButton", "wait 1",
 			"drag m_ItemPrefab(Clone)[2] Slot1", "wait 1",
 			"tap parallel_kitchen(Clone)", "wait 1", "click UnlockMillsPopup(Clone) CallDelegate", "wait 1",
-			"tap parallel_kitchen(Clone)", "wait 1", "click MillSlot1 HandleUpgradeButtonClick",
+			"tap parallel_kitchen(Clone)", "wait 1", "click MillSlot1/m_UnlockStateGroups2/UpgradeButton",
 			"drag Root/Recipe0/RecipeItem MillSlot0", "click parallel_kitchen_view(Clone)/m_CloseButton onClose", "pause", "quit");
 
 		Assert.Equal("UNLOCKED", (string)Save("UnlockRoomManager")["proxies"]["PARALLEL_MILL1"]["currentState"]);
