@@ -66,7 +66,6 @@ namespace Host
 			if (Get(Comp(window, "GuestBookWindow"), "m_PhotoWidgetPrefab") is Component photo)
 			{
 				Part(photo, "m_PhotoImage", AssetChild(photo.gameObject, "Photo"));
-				Part(photo, "m_ProgressText", photo.gameObject);
 				Part(photo, "m_FragmentText", AssetChild(photo.gameObject, "FragmentBadge"));
 				Set(photo, "m_DecoWidgetPrefabs", new List<Component> { Comp(Prefab("GuestBookDecoWidget", "GuestBookDecoWidget"), "GuestBookDecoWidget") });
 			}
@@ -74,12 +73,8 @@ namespace Host
 
 		static void GuestCard(Component guest)
 		{
-			GameObject card = guest.gameObject;
-			foreach (string image in new[] { "m_FrameImage", "m_BgImage", "m_GuestImage", "m_LockedImage", "m_TelegramImage", "m_FadeImage" })
-				Part(guest, image, card);
-			Part(guest, "m_StyleImage", AssetChild(card, "Style"));
-			Part(guest, "m_BadgeFragmentCountText", AssetChild(card, "BadgeFragment"));
-			Part(guest, "m_LockedText", card);
+			Part(guest, "m_StyleImage", AssetChild(guest.gameObject, "Style"));
+			Part(guest, "m_BadgeFragmentCountText", AssetChild(guest.gameObject, "BadgeFragment"));
 		}
 
 		const int SpecialGachaGuests = 3;
@@ -114,20 +109,17 @@ namespace Host
 				return;
 			Add<UnityEngine.UI.Button>(reward);
 			Component widget = Comp(reward, "GachaRewardWidget");
-			Part(widget, "m_RewardImage", reward);
-			Part(widget, "m_FragmentImage", reward);
 			Part(widget, "m_FragmentGuestImage", ((Component)Get(widget, "m_FragmentImage")).gameObject);
 			Set(gacha, "m_GachaRewardPrefab", reward);
 			SpecialGachaPrefab(reward);
 		}
 
-		/// <summary>A prefab's part of its own: a child of holder named after the field, with a component of the
-		/// field's type (a plain view gives fields of one type one shared object).</summary>
+		/// <summary>A prefab's part inside a holder (a frame or badge shown or hidden whole): the field's own object
+		/// moves under it.</summary>
 		static void Part(Component owner, string field, GameObject holder)
 		{
-			System.Type type = Get(owner, field)?.GetType();
-			if (type != null)
-				Set(owner, field, AssetChild(holder, field).AddComponent(type));
+			if (Get(owner, field) is Component part)
+				part.transform.SetParent(holder.transform, false);
 		}
 
 		/// <summary>The dialogue actors (Resources DialogueActorLeft/Right): the character image and the text panel

@@ -30,18 +30,13 @@ namespace Host
 			StatusIndicatorPrefab();
 		}
 
-		/// <summary>The badge over a room (RoomOverviewController's RoomServiceStatusUI): an image of its own for each
-		/// status, each starting hidden as the prefab holds them (the indicator shows one at a time), and the gauge.</summary>
+		/// <summary>The badge over a room (RoomOverviewController's RoomServiceStatusUI): its status images and marks
+		/// (each a child of its own), those the indicator shows one at a time starting hidden as the prefab holds them.</summary>
 		static void StatusIndicatorPrefab()
 		{
 			GameObject prefab = Prefab("RoomServiceStatusIndicator", "RoomServiceStatusUI");
-			Component indicator = prefab != null ? Comp(prefab, "RoomServiceStatusIndicator") : null;
-			if (indicator == null || prefab.transform.Find("deliveryStatus") != null)
+			if (prefab == null)
 				return;
-			foreach (string image in new[] { "orderStatus", "recoveryStatus", "rewardStatus", "checkoutStatus", "deliveryStatus", "progressGauge", "completionBG" })
-				Set(indicator, image, Add<UnityEngine.UI.Image>(AssetChild(prefab, image)));
-			foreach (string part in new[] { "mask", "highlight", "timerHand" })
-				Set(indicator, part, AssetChild(prefab, part));
 			foreach (string hidden in new[] { "orderStatus", "recoveryStatus", "rewardStatus", "checkoutStatus", "deliveryStatus", "mask", "highlight" })
 				prefab.transform.Find(hidden).gameObject.SetActive(false);
 		}

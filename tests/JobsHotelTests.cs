@@ -79,12 +79,18 @@ public class JobsHotelTests : IDisposable
 	[Fact]
 	public void DragPansAndPinchZoomsTheHotelViewAndTheOverviewOpensAndCloses()
 	{
+		// Then floor 1 and room 1 (unlocked with the start's coins), whose overlay the overview shows.
 		string output = HostProcess.Run(m_DataFolder, "wait 2", "drag Lobby WishingWell", "wait 0.5", "where Main Camera", "pinch Lobby 2", "where Main Camera",
-			"click overviewButton", "wait 1", "click OverviewUI OnStyleChangeGuest true", "click OverviewUI CloseButtonClicked", "where OverviewUI", "quit");
+			BuildFloorOne[1], BuildFloorOne[2], BuildFloorOne[3], BuildFloorOne[4], "tap Room1", "click UnlockGuestRoomByCashPopup(Clone) CallDelegate", "wait 3",
+			"click GuestRoomWindow(Clone) ClickCloseButton", "wait 2", "click overviewButton", "wait 1", "where OverviewUI/m_WorldCanvas/OverViewUI(Clone)",
+			"where OverviewUI/m_CloseButton", "click OverviewUI OnStyleChangeGuest true", "click OverviewUI CloseButtonClicked", "where OverviewUI", "quit");
 		// The finger moved left over the hotel: the camera follows the other way; then the pinch halves its distance.
 		Assert.Matches(@"Main Camera at \([1-9][0-9.]*, [0-9.]+, -40\)", output);
 		Assert.Matches(@"Main Camera at \([0-9.]+, -?[0-9.]+, -(1[5-9]|2[0-9])(\.[0-9]+)?\)", output);
 		Assert.Contains("OVERVIEW_SCREEN_SHOWN", output);
+		// Room 1's overlay on the overview's world canvas, and the overview's own close button.
+		Assert.Contains("[host] OverviewUI/m_WorldCanvas/OverViewUI(Clone) at (-3, ", output);
+		Assert.Contains("[host] OverviewUI/m_CloseButton at", output);
 		Assert.Contains("OVERVIEW_GUEST_STAY_DURATION_SHOWN", output);
 		Assert.Contains("[host] no active object named OverviewUI", output);
 		Assert.DoesNotContain("[Exception]", output);

@@ -5,11 +5,11 @@
 //   prefab template (below);
 // - any other asset type (Sprite, Texture2D, Material...): a blank placeholder named after the path's last part.
 // A plain view is the plainest working form of a prefab: a GameObject with the component, whose null serialized
-// references are filled with fresh child objects named after the fields (a GameObject or Transform field gets its
-// own child; a component type is made once per view and shared; an asset type gets a placeholder), recursively;
-// null strings become "", null arrays and lists empty ones, null [Serializable] class fields new instances.
-// Abstract types are filled with their first concrete subtype. Objects of a plain view carry RectTransforms.
-// Templates are assets: they never run a lifecycle; Instantiate makes live copies.
+// references are filled with fresh child objects named after the fields (each field its own child, as a prefab gives
+// it; a field of the type of a component it sits under gets that component; an asset type gets a placeholder),
+// recursively; null strings become "", null arrays and lists empty ones, null [Serializable] class fields new
+// instances. Abstract types are filled with their first concrete subtype. Objects of a plain view carry
+// RectTransforms. Templates are assets: they never run a lifecycle; Instantiate makes live copies.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -168,6 +168,8 @@ namespace UnityEngine
 				return NewViewObject(fieldName, owner.m_IsAsset, owner.transform);
 			if (type == typeof(Transform) || type == typeof(RectTransform))
 				return NewViewObject(fieldName, owner.m_IsAsset, owner.transform).transform;
+			// A reference to the type of a component it sits under is that component (a part pointing back at its
+			// owner), which also ends the recursion; any other field gets a child of its own.
 			if (made.TryGetValue(type, out Object existing))
 				return existing;
 			Type concrete = Concrete(type);
@@ -177,14 +179,11 @@ namespace UnityEngine
 			{
 				GameObject child = NewViewObject(fieldName, owner.m_IsAsset, owner.transform);
 				Component c = child.FindComponent(concrete) ?? child.AddComponent(concrete);
-				made[type] = c;
-				made[concrete] = c;
-				FillObject(child, made, depth + 1);
+				FillObject(child, new Dictionary<Type, Object>(made) { [type] = c, [concrete] = c }, depth + 1);
 				return c;
 			}
 			var placeholder = (Object)Activator.CreateInstance(concrete, true);
 			placeholder.name = fieldName;
-			made[type] = placeholder;
 			return placeholder;
 		}
 
