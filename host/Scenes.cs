@@ -365,13 +365,15 @@ namespace Host
 			OnClick(cheatsButton, Add(cheatsButton, "CheatsTrigger"), "OnClick");
 			SettingsScene(canvas.transform, cheats);
 
-			GameObject telegramIcon = Get(hud, "telegramButton") as GameObject;
+			// The telegram icon over the guest queue (it flies to the HUD's button as a telegram is put away) is an
+			// object of its own; the badge and its counter sit on the HUD's button.
+			GameObject telegramIcon = Obj("TelegramIcon", telegrams.transform);
+			Add<UnityEngine.UI.Image>(telegramIcon);
 			Set(telegramController, "TelegramIcon", telegramIcon);
-			if (telegramIcon != null)
+			if (Get(hud, "telegramButton") is GameObject telegramButton)
 			{
-				Add<UnityEngine.UI.Image>(Obj("Badge", telegramIcon.transform));
-				Set(telegramController, "Badge", telegramIcon.transform.Find("Badge").gameObject);
-				Set(telegramController, "counter", Add(Obj("counter", telegramIcon.transform), "TMPro.TMP_Text"));
+				Set(telegramController, "Badge", Add<UnityEngine.UI.Image>(Obj("Badge", telegramButton.transform)).gameObject);
+				Set(telegramController, "counter", Add(Obj("counter", telegramButton.transform), "TMPro.TMP_Text"));
 			}
 
 			Set(hotelTouch, "m_HotelCamera", worldCamera);

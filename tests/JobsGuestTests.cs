@@ -34,10 +34,12 @@ public class JobsGuestTests : IDisposable
 		Assert.Contains("Next telegram in = 60 seconds.", first);
 
 		// The next start catches up on the requests due while away: one guest of floor 1 arrives and queues.
-		string second = HostProcess.Run(m_DataFolder, "click guest_1(Clone) HandleTap", "pause", "quit");
+		string second = HostProcess.Run(m_DataFolder, "click guest_1(Clone) HandleTap", "click PopUpController DismissPopup", "where telegramButton", "pause", "quit");
 		Assert.Contains("[Telegram] Telegram generated = 1", second);
 		Assert.Contains("TELEGRAM_ARRIVED", second);
 		Assert.Contains("TELEGRAM_OPENED", second);
+		// The telegram is put away; the HUD's button stays.
+		Assert.Contains("[host] telegramButton at", second);
 		Assert.Equal(1, (int)JObject.Parse(File.ReadAllText(SaveFile("Telegram")))["m_Telegrams"][0]["senderId"]);
 
 		// Saved while a room was being chosen (CheckInSender pauses the countdown) with a second left.

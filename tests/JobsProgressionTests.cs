@@ -23,10 +23,10 @@ public class JobsProgressionTests : IDisposable
 	{
 		// The cheat adds the XP that level 2 needs; the popup shows its rewards (100 coins, 5 gems, 5 of product
 		// 1), whose icons fly to the HUD when it closes. The inventory window then lists the product, whose tooltip
-		// a held finger opens.
+		// a held finger opens, where the window holds it.
 		string output = HostProcess.Run(m_DataFolder, "wait 1.5", "click CheatsManager LevelUp 1", "hold Icon 1",
-			"click LevelUpPopup(Clone) DismissPopup", "wait 1.5",
-			"click inventoryButton", "hold m_TooltipTouchTrigger 1", "click InventoryWindow(Clone) onCloseClicked", "pause", "quit");
+			"click LevelUpPopup(Clone) DismissPopup", "wait 1.5", "click inventoryButton", "where InventoryWindow(Clone)/m_QuantityText",
+			"hold m_TooltipTouchTrigger 1", "where InventoryWindow(Clone)/m_TooltipPopup", "click InventoryWindow(Clone) onCloseClicked", "pause", "quit");
 
 		Assert.DoesNotContain("[Exception]", output);
 		Assert.DoesNotContain("[host] no active object", output);
@@ -37,16 +37,22 @@ public class JobsProgressionTests : IDisposable
 		Assert.Contains(",2,100,600,\"LevelupReward\",", analytics);
 		Assert.Contains(",2,5,55,\"LevelupReward\",", analytics);
 		Assert.Matches("\"1\": 5", Save("Inventory"));
+		Assert.Contains("[host] InventoryWindow(Clone)/m_QuantityText at", output);
+		Assert.Contains("[host] InventoryWindow(Clone)/m_TooltipPopup at", output);
 	}
 
 	[Fact]
 	public void TheHotelProgressPopupRenamesTheHotel()
 	{
-		string output = HostProcess.Run(m_DataFolder, "wait 1.5", "click HotelStarRatingWidget",
+		// Closed with the name left empty, the edit falls back to the model's name; then it is renamed. The HUD shows
+		// the level and the name apart.
+		string output = HostProcess.Run(m_DataFolder, "wait 1.5", "where progressionPanel/hotelName", "click HotelStarRatingWidget",
 			"click HotelProgressPopup(Clone) HandleAnimationCompleted", "click HotelProgressPopup(Clone) HandleStartEditName",
+			"click HotelProgressPopup(Clone) HandleClickClose", "click HotelStarRatingWidget", "click HotelProgressPopup(Clone) HandleStartEditName",
 			"click m_NameInputField set_text Grand", "click HotelProgressPopup(Clone) HandleClickClose", "pause", "quit");
 
 		Assert.DoesNotContain("[Exception]", output);
+		Assert.Contains("[host] progressionPanel/hotelName at", output);
 		Assert.Contains("HOTEL_PROGRESS_POPUP_OPENED", output);
 		Assert.Contains("HOTEL_PROGRESS_POPUP_EDIT_NAME_END", output);
 		Assert.Contains("\"m_HotelName\": \"Grand\",", Save("ProgressionModel"));
