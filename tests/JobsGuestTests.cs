@@ -35,10 +35,12 @@ public class JobsGuestTests : IDisposable
 
 		// The next start catches up on the requests due while away: one guest of floor 1 arrives and queues.
 		// A finger tap on the queued guest opens its telegram.
-		string second = HostProcess.Run(m_DataFolder, "wait 2", "tap guest_1(Clone)", "pause", "quit");
+		string second = HostProcess.Run(m_DataFolder, "wait 2", "tap guest_1(Clone)", "click PopUpController DismissPopup", "where telegramButton", "pause", "quit");
 		Assert.Contains("[Telegram] Telegram generated = 1", second);
 		Assert.Contains("TELEGRAM_ARRIVED", second);
 		Assert.Contains("TELEGRAM_OPENED", second);
+		// The telegram is put away; the HUD's button stays.
+		Assert.Contains("[host] telegramButton at", second);
 		Assert.Equal(1, (int)JObject.Parse(File.ReadAllText(SaveFile("Telegram")))["m_Telegrams"][0]["senderId"]);
 
 		// Saved while a room was being chosen (CheckInSender pauses the countdown) with a second left.
