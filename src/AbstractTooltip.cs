@@ -120,7 +120,7 @@ public abstract class AbstractTooltip : MonoBehaviour, ITooltip
 	{
 		// Passing null as the camera assumes a screen-space overlay canvas.
 		RectTransformUtility.ScreenPointToLocalPointInRectangle(transform.parent.GetComponent<RectTransform>(), touchPosition, null, out touchPosition);
-		return new Vector2(fixedX, touchPosition.y);
+		return (Vector2)transform.parent.TransformPoint(new Vector2(fixedX, touchPosition.y));
 	}
 
 	private Vector2 ConstrainWithinScreen(Vector2 point, RectTransform tooltip, RectTransform screen)
