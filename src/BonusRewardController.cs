@@ -70,7 +70,8 @@ public class BonusRewardController : MonoBehaviour
 	{
 		// The countdown ticks in Update only while visible is true, so with no started timer it
 		// stays "-".
-		if (!GuestRoom.CheckOutTimerForGuest(guestId).Started)
+		PersistentTimer checkOutTimer = GuestRoom.CheckOutTimerForGuest(guestId);
+		if (checkOutTimer == null || !checkOutTimer.Started)
 		{
 			countdownText.text = "-";
 		}
