@@ -35,8 +35,8 @@ public class CharacterNavigation : MonoBehaviour
     }
 
     /// <summary>
-    /// Sets the start and speed first so the overload below plans from this waypoint and times the
-    /// trip at this speed.
+    /// Sets the start and speed first so the overload below plans from this waypoint when nothing
+    /// is queued and times the trip at this speed.
     /// </summary>
     public float NavigateTo(Waypoint waypoint, Waypoint start, int _speed, bool roundTrip)
     {
@@ -64,7 +64,8 @@ public class CharacterNavigation : MonoBehaviour
     public float NavigateTo(Waypoint waypoint, bool roundTrip=false)
     {
         var path = new List<Waypoint>();
-        if (Pathfinding.PathToTarget(startingWaypoint, waypoint, path))
+        var from = destinations.Count > 0 ? destinations[destinations.Count - 1] : startingWaypoint;
+        if (Pathfinding.PathToTarget(from, waypoint, path))
         {
             destinations.AddRange(path);
             if (roundTrip)
