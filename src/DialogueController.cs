@@ -120,6 +120,10 @@ public class DialogueController : MonoBehaviour
                 break;
 
             case DialogueState.CHECKING_OUT:
+                CancelInvoke("ExpireDialogue");
+                CancelInvoke("ShowSpeechBubble");
+                if (currentExpandedDialogue == this)
+                    currentExpandedDialogue = null;
                 break;
         }
 
