@@ -145,7 +145,7 @@ public class GameConfig : MonoBehaviour
     {
         // Keeps only the first GameConfig. A duplicate that arrives with a later scene destroys
         // itself.
-        if (null != instance)
+        if (null != instance && this != instance)
         {
             Destroy(gameObject);
             return;
@@ -612,8 +612,8 @@ public class GameConfig : MonoBehaviour
     {
         int currentPlayerLevel = ProgressionModel.Instance.currentLevel;
 
-        // Checks head chef pages 1 to 0xE. It returns the first page whose unlock level is at or
-        // above the player's level, and falls back to 0xE when a page is missing.
+        // Checks head chef pages 1 to 0xE. It returns the page before the first page whose unlock
+        // level is above the player's level, and falls back to 0xE when a page is missing.
         for(int i = 1; i <= 0xE; ++i)
         {
             if(!mills_head_chef.ContainsKey(i))
@@ -623,9 +623,9 @@ public class GameConfig : MonoBehaviour
             }
 
             int playerLevelRequirement = GetHeadChefPageUnlockablePlayerLevel(i);
-            if(playerLevelRequirement >= currentPlayerLevel)
+            if(playerLevelRequirement > currentPlayerLevel)
             {
-                return i;
+                return Mathf.Max(i - 1, 1);
             }
         }
 
