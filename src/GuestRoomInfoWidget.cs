@@ -538,7 +538,7 @@ public class GuestRoomInfoWidget : MonoBehaviour
 
             if(m_LerpTime >= 1f)
             {
-                m_LerpValue = false;
+                SetStarRating(m_TargetScoreInfo);
             }
         }
 
