@@ -31,8 +31,8 @@ public class GuestStaticData
     { }
 
     /// <summary>
-    /// Level N is stored at index N-1; LoadLevelData only appends, so gaps are filled with
-    /// GuestLevelStaticData.Empty.
+    /// Level N is stored at index N-1; gaps are filled with GuestLevelStaticData.Empty until
+    /// their row arrives.
     /// </summary>
     private List<GuestLevelStaticData> m_LevelData = new List<GuestLevelStaticData>();
 
@@ -276,12 +276,14 @@ public class GuestStaticData
             }
 
             var level = row.GetAs("guest_lv", 1);
-            // Rows must arrive in ascending level order per guest; an out-of-order row still takes
-            // the next slot as Empty, so later levels keep their positions.
-            if(level != guest.m_LevelData.Count + 1) {
+            // Missing levels are held as Empty so later levels keep their positions; a late row
+            // fills its Empty slot, and a duplicate of a filled level is skipped.
+            if(0 >= level || (level <= guest.m_LevelData.Count && false == object.ReferenceEquals(GuestLevelStaticData.Empty, guest.m_LevelData[level - 1]))) {
                 Debug.LogWarning("Invalid level = " + level);
-                guest.m_LevelData.Add(GuestLevelStaticData.Empty);
                 continue;
+            }
+            while(guest.m_LevelData.Count + 1 < level) {
+                guest.m_LevelData.Add(GuestLevelStaticData.Empty);
             }
 
             var earningsPerHour = row.GetAsFloat("earnings_per_hour", 0.0f);
@@ -336,7 +338,10 @@ public class GuestStaticData
                 cutsceneId
                 );
 
-            guest.m_LevelData.Add(levelData);
+            if(level <= guest.m_LevelData.Count)
+                guest.m_LevelData[level - 1] = levelData;
+            else
+                guest.m_LevelData.Add(levelData);
         }
     }
 
