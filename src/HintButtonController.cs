@@ -23,6 +23,12 @@ public class HintButtonController : MonoBehaviour
 		{
 			instance = null;
 		}
+		HintSystem.HintAvailable -= onHintAvailable;
+		HintSystem.HintInvalidated -= onHintRemoved;
+		if (HUDElementsVisibilityManager.Instance != null)
+		{
+			HUDElementsVisibilityManager.Instance.VisibilityChanged -= onVisibilityChanged;
+		}
 	}
 
 	void Awake()
@@ -112,6 +118,7 @@ public class HintButtonController : MonoBehaviour
 		this.hintId = hintId;
 		currentlyVisible = true;
 		hintQueued = true;
+		gameObject.SetActive(true);
 	}
 
 	void onHintRemoved()
