@@ -85,6 +85,10 @@ public class HintSystem
 		// Left null after cleaning, so Update, Initialize and HasAnyLoadedTutorial fail until
 		// StaticInit runs again.
 		TutorialTriggers = null;
+		if( pendingHint != null )
+			pendingHint.Completed -= ClearHint;
+		pendingHint = null;
+		hints.Clear();
 		tutorialInProgress = false;
 		currentSceneName = string.Empty;
 		HintAvailable = delegate { };
@@ -345,6 +349,7 @@ public class HintSystem
 		if( pendingHint != null && !pendingHint.criteria.isMet() )
 		{
 			Debug.Log( "Invalidating hint " + pendingHint.id );
+			pendingHint.Completed -= ClearHint;
 			HintInvalidated();
 			pendingHint = null;
 		}

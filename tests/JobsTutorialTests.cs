@@ -25,8 +25,9 @@ public class JobsTutorialTests : IDisposable
 		// J36: at level 1 the scene's first step (a game action) starts the step that waits for the expand popup,
 		// whose showing ends the sequence and records the scene as done.
 		string first = HostProcess.Run(m_DataFolder, "wait 2", "tap ExpandIcon", "click PopUpController DismissPopup", "wait 1.5",
-			// J37: the hint that fired once the tutorial was over: its dialogue, then the event it waits for.
-			"click hintButton", "wait 1", "click DialogueActorLeft(Clone) advanceDialogue", "click buildMillsButton",
+			// J37: the hint that fired once the tutorial was over, fired again after a resume reloads the scenes: its
+			// dialogue, then the event it waits for.
+			"pause", "resume", "wait 2", "click hintButton", "wait 1", "click DialogueActorLeft(Clone) advanceDialogue", "click buildMillsButton",
 			// J38: cut scene 1 (the cheats panel's id field holds 1): two lines on the left, one on the right.
 			"click CheatsTrigger", "click CheatsManager PlayCutScene CutSceneId", "wait 1",
 			"click DialogueActorLeft(Clone) advanceDialogue", "wait 1", "click DialogueActorLeft(Clone) advanceDialogue", "wait 1",
