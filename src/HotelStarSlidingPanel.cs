@@ -61,6 +61,9 @@ public class HotelStarSlidingPanel : MonoBehaviour
 
     private void OnDestroy()
     {
+        if (ProgressionModel.Instance != null)
+            ProgressionModel.Instance.OnHotelStarRatingUpdated -= RefreshTotalRoomRating;
+
         DG.Tweening.TweenExtensions.Kill(m_SlideTweener);
         DG.Tweening.TweenExtensions.Kill(m_BounceTweener);
 
