@@ -390,8 +390,24 @@ public class HotelTouchManager : MonoBehaviour, TouchManager
 		}
 		else
 		{
-			// Only the translation tween is killed; rotation and fade keep running.
+			// Translation, rotation and fade are all killed, and the room camera and dark fade are
+			// put away so the hotel view takes over.
 			currentTranslation.Kill();
+			if(null != currentRotation)
+			{
+				currentRotation.Kill();
+			}
+			if(null != currentFade)
+			{
+				currentFade.Kill();
+			}
+			fadeAlphaTarget = 0.0f;
+			if(null != fadeDarkRenderer)
+			{
+				fadeDarkRenderer.enabled = false;
+			}
+			roomZoomCamera.gameObject.SetActive(false);
+			m_MainCamAudioListener.enabled = true;
 			return true;			
 		}
 	}
@@ -457,6 +473,11 @@ public class HotelTouchManager : MonoBehaviour, TouchManager
 			{
 			case UnlockRoomManager.UnlockState.NOT_UNLOCKABLE:
 			case UnlockRoomManager.UnlockState.UNLOCKABLE:
+				targetRoom = null;
+				if(null != fadeDarkRenderer)
+				{
+					fadeDarkRenderer.enabled = false;
+				}
 				currentRoom = room;
 				SwitchToTouchManager(room);
 				m_HudManager.SetHUDElementsVisibilityMode(HUDElementsVisibilityManager.VisibilityMode.ALL_VISIBLE);
@@ -1060,9 +1081,9 @@ public class HotelTouchManager : MonoBehaviour, TouchManager
 			float dist = (endPosInCamera - startPosInCamera).magnitude;
 			float time = touchEnd.Age - touchStart.Age;
 			// If the snapshots share an age, time is 0 and dist / time is infinite, or NaN when
-			// dist is also 0. Only infinity is rejected here.
+			// dist is also 0. Both are rejected here.
 			float speed = dist/time;
-			if(float.IsInfinity(speed) || float.IsNegativeInfinity(speed))
+			if(float.IsInfinity(speed) || float.IsNegativeInfinity(speed) || float.IsNaN(speed))
 			{
 				LogTouch("Failed speed calculation, dist " + dist + " time " + time);
 				return;
