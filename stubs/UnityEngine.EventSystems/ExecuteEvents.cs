@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.EventSystems.ExecuteEvents (Unity 5.5): sends an event to the enabled
-// handler components of a game object (Execute) or of the first object up its parent chain that has
-// one (ExecuteHierarchy). The host uses Execute with the pointer handler functions below to send
-// clicks, presses and drags.
+// handler components of a game object (Execute). The host uses Execute with the pointer handler
+// functions below to send clicks, presses and drags.
 using System;
 using System.Collections.Generic;
 
@@ -78,20 +77,6 @@ namespace UnityEngine.EventSystems
 				}
 			}
 			return handlers.Count > 0;
-		}
-
-		// Walks from root up through its parents and executes on the first object that handles T.
-		public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
-		{
-			if (root == null)
-				return null;
-
-			for (Transform t = root.transform; t != null; t = t.parent)
-			{
-				if (Execute(t.gameObject, eventData, callbackFunction))
-					return t.gameObject;
-			}
-			return null;
 		}
 	}
 }

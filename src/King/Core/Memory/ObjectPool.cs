@@ -126,7 +126,10 @@ namespace King.Core.Memory
                     // Execute the cleanup over this gameobject which includes all the children
                     if (executeReset)
                     {
-                        ExecuteEvents.ExecuteHierarchy<IResetable>(item, null, (obj, eventData) => obj.Reset());
+                        foreach (var child in item.GetComponentsInChildren<Transform>())
+                        {
+                            ExecuteEvents.Execute<IResetable>(child.gameObject, null, (obj, eventData) => obj.Reset());
+                        }
                     }
 
                     item.SetActive(false);
