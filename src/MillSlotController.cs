@@ -123,6 +123,7 @@ public class MillSlotController : SlotController
 			// hidden.
 			if(null != slot.productData) {
 				SetItemReadyImageWithProductTypeId(slot.productData.ProductId, 1.0f);
+				SetItemImageEnabled(false);
 				SetItemReadyImageEnabled(true);
 			}
 			break;
