@@ -184,8 +184,8 @@ public class MysteryBox
 	}
 
 	/// <summary>
-	/// The weight table has seven entries but RewardType has only three real values, so the index
-	/// shifted by one can exceed Max for the later weights.
+	/// The weight table has seven entries: the first is deco, the last is fragment and the ones
+	/// between are currencies.
 	/// </summary>
 	public static RewardType GetRandomMysteryReward(bool includeDeco = true)
 	{
@@ -200,12 +200,13 @@ public class MysteryBox
 			GameConfig.Instance.settings.GetAs<string, object, int>("slot_fragment_percent")
 		};
 			
-		RewardType random = (RewardType)(RandomPercentageIndex(percentages) + 1);
+		int index = RandomPercentageIndex(percentages);
+		RewardType random = 0 == index ? RewardType.Decoration : (percentages.Length - 1 == index ? RewardType.PhotoFragment : RewardType.Currency);
 
-		// Deco has weight 0 when excluded, and the result is shifted by one more step.
-		if (false == includeDeco)
+		// Deco has weight 0 when excluded, so it is never returned.
+		if (false == includeDeco && RewardType.Decoration == random)
 		{
-			random++;
+			random = RewardType.Currency;
 		}
 
 		return random;
