@@ -385,14 +385,14 @@ public class OrderManagerModel
         }
 
         //Try to use fixed orders
-        if (ShouldUseFixedOrder(guestId))
+        if (ShouldUseFixedOrder(newOrder.guestId))
         {
             var fixedOrder = UseFixedOrder(newOrder);
             if (fixedOrder != null)
                 return fixedOrder;
         }
 
-        int guestRarity = GameConfig.Instance.guests[guestId].GetAs<string, object, int>("guest_rarity", 0);
+        int guestRarity = GameConfig.Instance.guests[newOrder.guestId].GetAs<string, object, int>("guest_rarity", 0);
         // OBJ starts empty and stays empty when no orders row has this rarity, which the Any check
         // below catches.
         var OBJ = new Dictionary<string, object>();
@@ -729,6 +729,8 @@ public class OrderManagerModel
         // hand the slot to another guest without an order. The new order can be null.
         orderSlot.order = CreateSlotOrder2(orderSlot.order.guestId, refresh);
         orderSlot.isDelivered = false;
+        if (orderSlot.order == null)
+            orderSlots.Remove(orderSlot);
 
         Save();
 
