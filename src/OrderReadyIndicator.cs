@@ -56,6 +56,14 @@ public class OrderReadyIndicator : MonoBehaviour
         enlargedScale = originalScale * 1.5f;    
     }
 
+    /// <summary>
+    /// remove the update delegate
+    /// </summary>
+    void OnDestroy()
+    {
+        OrderManagerModel.Instance.OnUpdate -= this.RefreshIndicator;
+    }
+
     public void RefreshIndicator()
     {
         bool hasOrdersReady = false;
