@@ -88,6 +88,7 @@ public class ResourceBookTabController : MonoBehaviour {
         if (section.GetSectionId() % 4 == 1) {
             unlockable = true;
         }
+        gameObject.SetActive(true);
         UpdateBadge();
     }
 
