@@ -193,8 +193,8 @@ public class RewardCollectionEffect : MonoBehaviour
         info.soundEventType = collectionSoundEvent;
         info.completeCallback = completeCallback;
 
-		// With limit 0 no icon is spawned, so neither the panel reset nor completeCallback ever
-		// run.
+		// With limit 0 no icon is spawned, so the panel reset and completeCallback run right after
+		// the loop.
 		for (int i = 0; i < limit; i += step)
 		{
 			GameObject iconContainer = (GameObject)Instantiate(obj);
@@ -218,6 +218,16 @@ public class RewardCollectionEffect : MonoBehaviour
             joinSequence.Append(
                 rt.DOLocalMove(dest, moveTime)
             ).OnComplete(() => OnComplete(iconContainer, info)).Join(rt.DOScale(size, moveTime)).SetEase(Ease.OutCubic).Play();
+		}
+		if (info.counter == 0)
+		{
+			currencyPanel.updatingPanel = true;
+			progressionPanel.updatingPanel = true;
+			productsInventoryBalancePanel.updatingPanel = true;
+			if (null != completeCallback)
+			{
+				completeCallback();
+			}
 		}
 	}
 
