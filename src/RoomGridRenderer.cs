@@ -146,12 +146,17 @@ public class RoomGridRenderer : MonoBehaviour
 			return;
 		}
 
-		// Swaps to the selection objects of a newly loaded structure; the material instances from
-		// Initialize are not recreated here.
+		// Swaps to the selection objects of a newly loaded structure and creates material
+		// instances for the new renderers, as Initialize does.
 		m_SelectionRenderer = refs.selectionRenderer;
 		m_SelectionTransform = refs.selectionTransform;
 		m_SelectionCeilRenderer = refs.selectionCeilRenderer;
 		m_SelectionCeilTransform = refs.selectionCeilTransform;
+
+		m_SelectionRenderer.materials = new[] { m_SelectionMaterial };
+		m_SelectionCeilRenderer.materials = new[] { m_SelectionMaterial };
+		m_SelectionMaterialInstance = m_SelectionRenderer.materials[0];
+		m_SelectionCeilMaterialInstance = m_SelectionCeilRenderer.materials[0];
 	}
 
 	public void CleanReferences()
