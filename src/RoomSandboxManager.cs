@@ -51,9 +51,15 @@ public class RoomSandboxManager : MonoBehaviour
 
     void InitializeTouchInput()
     {
-        // Handlers are added but never removed, so they remain after this object is destroyed.
+        // Handlers are added here and removed in OnDestroy.
         Lean.LeanTouch.OnFingerDown += OnFingerDown;
         Lean.LeanTouch.OnFingerUp += OnFingerUp;
+    }
+
+    void OnDestroy()
+    {
+        Lean.LeanTouch.OnFingerDown -= OnFingerDown;
+        Lean.LeanTouch.OnFingerUp -= OnFingerUp;
     }
 
     void OnFingerDown(Lean.LeanFinger finger)
