@@ -132,8 +132,10 @@ public class RoomServiceController : MonoBehaviour
             
             // Retrieve indicator and show it
             var indicator = indicatorForGuestId(order.order.guestId);
-            // indicatorForGuestId returns null for a guest without a room, and this line assumes a
-            // room is always found.
+            // indicatorForGuestId returns null for a guest without a room, and such a slot is
+            // skipped.
+            if (indicator == null)
+                continue;
             indicator.gameObject.SetActive(true);
 
             // A running deletion timer means the order is in recovery; its callback is a closure
