@@ -164,8 +164,10 @@ public class TutorialBaseResources : MonoBehaviour {
         SetCollectEnabled(true);
         SetStartProductEnabled(false);
         // Resgister for events.
-        m_BaseStation.slotQueueController.OnEventTriggered -= HandleBaseStation_slotQueueController_OnEventTriggered;
-        m_BaseStation.slotQueueController.OnEventTriggered += HandleBaseStation_slotQueueController_OnEventTriggered;
+        if (m_BaseStation && m_BaseStation.slotQueueController) {
+            m_BaseStation.slotQueueController.OnEventTriggered -= HandleBaseStation_slotQueueController_OnEventTriggered;
+            m_BaseStation.slotQueueController.OnEventTriggered += HandleBaseStation_slotQueueController_OnEventTriggered;
+        }
         FindNextTargetProduct();
     }
 
