@@ -168,7 +168,9 @@ public class TutorialEventHandler : MonoBehaviour {
 		// waiting again.
 		if(flowState == FlowState.FAST_FORWARD)
 		{
+			gameObject.name += "*";
 			advanceToNext();
+			return;
 		}
 		else
 		{
