@@ -42,6 +42,7 @@ public class TutorialHandPointer2DController : MonoBehaviour {
 
 	private RectTransform m_CanvasRect;
 	private int m_LayerUI;
+	private bool m_TargetHidden;
 
 	/// <summary>
 	/// The ?? test on a UnityEngine.Object skips Unity's destroyed-object check, so a destroyed
@@ -279,6 +280,7 @@ public class TutorialHandPointer2DController : MonoBehaviour {
 		animator.speed = 1;
 		
 		m_Target = null;
+		m_TargetHidden = false;
 		if(defaultPosition)
 		{
 			ResetAnchor();
@@ -346,9 +348,10 @@ public class TutorialHandPointer2DController : MonoBehaviour {
 
 		bool targetActiveFlag = m_Target.gameObject.activeInHierarchy;
 		// Hides or resumes the pointer as the target leaves or returns to the hierarchy; this
-		// compares with the finger image's activeSelf, which nothing here changes.
-		if(targetActiveFlag != m_FingerImage.gameObject.activeSelf)
+		// compares with whether the pointer was last hidden for the target.
+		if(targetActiveFlag == m_TargetHidden)
 		{
+			m_TargetHidden = !targetActiveFlag;
 			if(!targetActiveFlag)
 			{
 				HidePause(true);
