@@ -90,7 +90,7 @@ namespace ValleMex
 					// on 32-bit and 8 on 64-bit.
 					offset += Marshal.SizeOf((object)ptr);
 				}
-				else if (!t.IsValueType && Nullable.GetUnderlyingType(t) != null)
+				else if (Nullable.GetUnderlyingType(t) != null)
 				{
 					var elementType = Nullable.GetUnderlyingType(t);
 					var structPtr = Marshal.ReadIntPtr(ptr, offset);
@@ -105,7 +105,7 @@ namespace ValleMex
 					}
 					// A field whose type matches none of these branches is skipped and the offset
 					// does not move, so every field after it is read from the wrong place.
-					offset += Marshal.SizeOf(t);
+					offset += Marshal.SizeOf((object)ptr);
 				}
 			}
 
