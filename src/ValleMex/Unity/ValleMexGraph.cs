@@ -203,10 +203,15 @@ namespace ValleMex.Unity
 
         public Future<VoidResult> SendMessage(GraphMessageOutgoing message, params int[] userIds)
         {
-            // No -1 check here, unlike the other requests, so a failed start leaves a future that
-            // never settles.
+            // A request id of -1 means the native call never started, so the future is rejected
+            // at once.
             var requestId = ValleMex.GraphSendMessage(message, userIds, Convert.ToUInt32(userIds.Length));
             var promise = sendMessagePromises.Create<VoidResult>(requestId);
+            if (requestId == -1)
+            {
+                sendMessagePromises.Remove(requestId);
+                promise.Reject(0, "Failed sending message");
+            }
             return promise.Future;
         }
 
@@ -214,6 +219,11 @@ namespace ValleMex.Unity
         {
             var requestId = ValleMex.GraphRequestMessages();
             var promise = requestMessagesPromises.Create<int>(requestId);
+            if (requestId == -1)
+            {
+                requestMessagesPromises.Remove(requestId);
+                promise.Reject(0, "Failed requesting messages");
+            }
             Future<int> requestMessagesFuture = promise.Future;
             // Handlers run only when the request succeeds with a positive count. A count of zero
             // dispatches nothing.
