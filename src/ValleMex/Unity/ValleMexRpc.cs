@@ -32,7 +32,16 @@ namespace ValleMex.Unity
                     promise.Resolve(default(T));
                     return;
                 }
-                T result = JsonMapper.ToObject<T>(json);
+                T result;
+                try
+                {
+                    result = JsonMapper.ToObject<T>(json);
+                }
+                catch (Exception ex)
+                {
+                    promise.Reject((int)RpcErrorCode.Error, "Rpc: Could not map response: " + ex.Message);
+                    return;
+                }
                 promise.Resolve(result);
             };
             // Errors from the native request pass through unchanged to the typed future.
