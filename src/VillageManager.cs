@@ -70,7 +70,7 @@ public class VillageManager : MonoBehaviour
 		}
 		
 		// State must be updated since slot is by default busy.
-		int busySlotCount = m_SlotQueueController.GetBusySlotCount();
+		int busySlotCount = m_SlotQueueController ? m_SlotQueueController.GetBusySlotCount() : 0;
 		SetWorkerBusy(0 < busySlotCount);
     }
 
