@@ -50,9 +50,15 @@ public class RoomVoxelSandboxManager : MonoBehaviour
 
     void InitializeTouchInput()
     {
-        // Handlers are added but never removed.
+        // Handlers are added here and removed in OnDestroy.
         Lean.LeanTouch.OnFingerDown += OnFingerDown;
         Lean.LeanTouch.OnFingerUp += OnFingerUp;
+    }
+
+    void OnDestroy()
+    {
+        Lean.LeanTouch.OnFingerDown -= OnFingerDown;
+        Lean.LeanTouch.OnFingerUp -= OnFingerUp;
     }
 
     void OnFingerDown(Lean.LeanFinger finger)
