@@ -282,7 +282,7 @@ public class OrderManagerModel
 
     public void CreateOrderForSlot(OrderSlot orderSlot, int guestId, bool useGuestId = false)
     {
-        orderSlot.order = CreateSlotOrder2(guestId, useGuestId);
+        orderSlot.order = CreateSlotOrder(guestId, useGuestId);
 
         // The slot is removed first, so re-adding never duplicates it and a refreshed slot moves
         // to the end. If no order could be made, the slot stays out of the list.
@@ -332,7 +332,7 @@ public class OrderManagerModel
         }
     }
 
-    private Order CreateSlotOrder2(int guestId, bool useGuestId)
+    private Order CreateSlotOrder(int guestId, bool useGuestId)
     {
         Order newOrder = new Order();
         newOrder.uniqueId = ProgressionModel.Instance.IncrementLastOrderId();
@@ -393,20 +393,20 @@ public class OrderManagerModel
         }
 
         int guestRarity = GameConfig.Instance.guests[newOrder.guestId].GetAs<string, object, int>("guest_rarity", 0);
-        // OBJ starts empty and stays empty when no orders row has this rarity, which the Any check
-        // below catches.
-        var OBJ = new Dictionary<string, object>();
+        // orderRow starts empty and stays empty when no orders row has this rarity, which the Any
+        // check below catches.
+        var orderRow = new Dictionary<string, object>();
 
         foreach (var x in GameConfig.Instance.orders)
         {
             if (x.Value.GetAs<string, object, int>("guest_rarity", 0) == guestRarity)
             {
-                OBJ = x.Value;
+                orderRow = x.Value;
                 break;
             }
         }
 
-        if (!OBJ.Any())
+        if (!orderRow.Any())
         {
             Debug.LogError("Unknown Rarity");
             return null;
@@ -416,10 +416,10 @@ public class OrderManagerModel
 
         int playerLevel = ProgressionModel.Instance.currentLevel;
 
-        float MinPlayerLv = OBJ.GetAs<string, object, int>("min_player_lv", 0);
-        float MaxPlayerLv = OBJ.GetAs<string, object, int>("max_player_lv", 0);
-        float MinOrderProductValue = OBJ.GetAs<string, object, int>("min_order_product_value", 0);
-        float MaxOrderProductValue = OBJ.GetAs<string, object, int>("max_order_product_value", 0);
+        float MinPlayerLv = orderRow.GetAs<string, object, int>("min_player_lv", 0);
+        float MaxPlayerLv = orderRow.GetAs<string, object, int>("max_player_lv", 0);
+        float MinOrderProductValue = orderRow.GetAs<string, object, int>("min_order_product_value", 0);
+        float MaxOrderProductValue = orderRow.GetAs<string, object, int>("max_order_product_value", 0);
 
         UberDebug.LogChannel("Orders Algo", "Min Player Lv: " + MinPlayerLv + " Max Player Lv: " + MaxPlayerLv + " Min Order Value: " + MinOrderProductValue + " Max Order Value: " + MaxOrderProductValue);
 
@@ -727,7 +727,7 @@ public class OrderManagerModel
 
         // refresh is passed as useGuestId, so a refresh keeps the same guest, while a delete may
         // hand the slot to another guest without an order. The new order can be null.
-        orderSlot.order = CreateSlotOrder2(orderSlot.order.guestId, refresh);
+        orderSlot.order = CreateSlotOrder(orderSlot.order.guestId, refresh);
         orderSlot.isDelivered = false;
         if (orderSlot.order == null)
             orderSlots.Remove(orderSlot);
