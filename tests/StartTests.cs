@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Xunit;
 
-// The start (issue 11): the host boots the game the way `dotnet run --project host` does.
+// The start: the host boots the game the way `dotnet run --project host` does.
 public class StartTests : IDisposable
 {
 	readonly string m_DataFolder = Path.Combine(Path.GetTempPath(), "start-tests-" + Guid.NewGuid().ToString("N"));
