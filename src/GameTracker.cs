@@ -100,29 +100,29 @@ public static class GameTracker
 
 		public static object[] Set(params object[] args)
 		{
-			int num = args.Length;
+			int count = args.Length;
 			// Payloads of zero or more than MAX_PARAM values return null, and that null is what
 			// gets serialized and sent.
-			if (MAX_PARAM < num || num == 0)
+			if (MAX_PARAM < count || count == 0)
 			{
 				return null;
 			}
 			// One buffer per argument count, sized count + 3 for the user id, install id and
 			// timestamp prefix. For example, five args give an eight-slot array.
-			if (pool[num] == null)
+			if (pool[count] == null)
 			{
-				pool[num] = new object[num + 3];
+				pool[count] = new object[count + 3];
 			};
 			long coreUserId = ValleMex.ValleMex.GetCoreUserId();
 			string installId = ValleMex.ValleMex.GetInstallId();
-			long num2 = Epoch.Current();
+			long timestamp = Epoch.Current();
 			// The returned array is shared by every call with the same argument count, so it must
 			// be consumed (serialized) before the next Set call with that count overwrites it.
-			object[] array = pool[num];
+			object[] array = pool[count];
 			array[0] = coreUserId;
 			array[1] = installId;
-			array[2] = num2;
-			for (int i = 0; i < num; i++)
+			array[2] = timestamp;
+			for (int i = 0; i < count; i++)
 			{
 				array[i + 3] = args[i];
 			}
@@ -424,31 +424,30 @@ public static class GameTracker
 	{
 		// The FTUE variant is 1 when FTUEKey is empty and 2 otherwise. It selects a 100 or 200
 		// offset so the two variants' funnel ids and checkpoints never overlap.
-		int num = string.IsNullOrEmpty(GameConfig.FTUEKey) ? 1 : 2;
-		if (ProgressionModel.Instance.currentLevel > 6 || (num == 1 && ftue2only))
+		int ftueVariant = string.IsNullOrEmpty(GameConfig.FTUEKey) ? 1 : 2;
+		if (ProgressionModel.Instance.currentLevel > 6 || (ftueVariant == 1 && ftue2only))
 		{
 			return;
 		}
-		int num2 = (num == 1) ? 100 : 200;
-		int num3;
+		int variantOffset = (ftueVariant == 1) ? 100 : 200;
+		int checkpointNumber;
 		// An explicit checkpoint is used as given and does not advance the auto counter, though it
 		// is still saved. Zero means take the next auto-numbered checkpoint.
 		if (checkpoint != 0)
 		{
-			num3 = checkpoint;
+			checkpointNumber = checkpoint;
 		}
 		else
 		{
-			num3 = _checkpoint + 1;
-			_checkpoint = num3;
+			checkpointNumber = _checkpoint + 1;
+			_checkpoint = checkpointNumber;
 		}
-		int num4 = num3;
 		// For example, variant 1 with funnelid 5 and checkpoint 3 sends funnel id 105 and
 		// checkpoint "103". The checkpoint goes out as a string.
-		TrackCustom(EventID.Funnel, name, num, funnelid + num2, (num4 + num2).ToString(), description);
+		TrackCustom(EventID.Funnel, name, ftueVariant, funnelid + variantOffset, (checkpointNumber + variantOffset).ToString(), description);
 		// This saves the raw checkpoint without the offset, which is the form _checkpoint is read
 		// back in.
-		PlayerPrefs.SetInt("tutorialCheckpoint", num4);
+		PlayerPrefs.SetInt("tutorialCheckpoint", checkpointNumber);
 	}
 
 	public static void TrackFunnel(string funnelName, EventCategory eventCategory, string eventName)
