@@ -108,16 +108,16 @@ public class BonusRewardController : MonoBehaviour
 		}
 
 		// With zero segments this divides by zero, e.g. 2/0 gives infinity.
-		float num = (float)fill/(float)numSegments;
+		float fillRatio = (float)fill/numSegments;
 		if (animated)
 		{
 			// Input and HUD stay disabled until the hide or the box close enables them again.
 			DisableUIElements();
-			DOTween.To(()=> fillBar.fillAmount, x=> fillBar.fillAmount = x, num, 1).OnComplete(()=>FillComplete(autohide));
+			DOTween.To(()=> fillBar.fillAmount, x=> fillBar.fillAmount = x, fillRatio, 1).OnComplete(()=>FillComplete(autohide));
 		}
 		else
 		{
-			fillBar.fillAmount = num;
+			fillBar.fillAmount = fillRatio;
 		}
 
 
@@ -163,7 +163,7 @@ public class BonusRewardController : MonoBehaviour
 		}
 		// Separators split a half circle, e.g. 4 segments gives 3 separators at 45, 90 and 135
 		// degrees.
-		float num = 180f / count;
+		float separatorAngle = 180f / count;
 		// Starting at 1 leaves count - 1 separators, none at the ends.
 		for (int i = 1; i < count; i++)
 		{
@@ -171,7 +171,7 @@ public class BonusRewardController : MonoBehaviour
 			gameObject.transform.SetParent(segmentParent.transform);
 			gameObject.transform.localPosition = Vector3.zero;
 			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.RotateAround(segmentParent.transform.position, Vector3.back, num * (float)i);
+			gameObject.transform.RotateAround(segmentParent.transform.position, Vector3.back, separatorAngle * i);
 			separators.Add(gameObject);
 		}
 		numSegments = count;

@@ -56,9 +56,9 @@ private const int DEFAULT_PREMIUM_VALUE = 9999;
             Debug.LogWarning("Missing prefab.");
             return;
         }
-        int num = missingItems.Count;
+        int count = missingItems.Count;
         int premiumValue = 0;
-        for (int i = 0; num > i; ++i)
+        for (int i = 0; count > i; ++i)
         {
             ProductItemWidget productItemWidget = GameObject.Instantiate(prefab);
             productItemWidget.InitializeWithProduct(missingItems[i]);

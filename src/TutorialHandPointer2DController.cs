@@ -162,9 +162,9 @@ public class TutorialHandPointer2DController : MonoBehaviour {
 		case FlipDir.Auto:
 			// Auto flip: left of the anchor keeps positive scale, else mirrors, e.g.
 			// anchoredPosition.x = -50 gives 1, 50 gives -1.
-			bool flag1 = 0f > rectTransform.anchoredPosition.x;
+			bool leftOfAnchor = 0f > rectTransform.anchoredPosition.x;
 			float newX = Mathf.Abs(rectTransform.localScale.x);
-			newX = flag1 ? newX : -newX;
+			newX = leftOfAnchor ? newX : -newX;
 			rectTransform.SetLocalScaleX( newX );
 			break;
 		}
