@@ -81,17 +81,18 @@ public static class GameRpc {
 					continue;
 				}
 				
-				// An empty or missing body is never resolved, so the caller's future stays
-				// pending.
-				if(pair.Value.bytes != null)
+				// A failed request or an empty or missing body rejects the caller's future.
+				if(pair.Value.bytes != null && pair.Value.error == null)
 				{
 					string json = new string (Encoding.UTF8.GetChars(pair.Value.bytes));
 					
 					if(json.Length > 0)
 					{
 						save.Resolve(json);
+						continue;
 					}
 				}
+				save.Reject(0, pair.Value.error ?? "Empty response");
 			}
 		}
 		

@@ -114,7 +114,7 @@ public class SdkTests : IDisposable
 	}
 
 	[Fact]
-	public void GameRpcSettlesFromTheServersReplyAndStaysPendingWhenNothingListens()
+	public void GameRpcSettlesFromTheServersReplyAndFailsOnAnEmptyReplyOrWhenNothingListens()
 	{
 		var probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
@@ -137,23 +137,28 @@ public class SdkTests : IDisposable
 		{
 			GameRpc.Update();
 		}
-		server.Stop();
-
 		Assert.Equal(5, sum);
 		Assert.Contains("\"method\": \"add\"", body);
 		Assert.Equal("Bearer token", call.Request.Headers["Authorization"]);
 
-		// GameRpc.Update drops a request that ends without a body: no reply, no rejection, no timeout.
-		bool settled = false;
-		var unanswered = GameRpc.JsonRPC<int>("add", 1, 1);
-		unanswered.Done += value => settled = true;
-		unanswered.Error += (code, message, data) => settled = true;
-		for (int i = 0; i < 50; i++, Thread.Sleep(10))
+		// An empty reply and a request that nothing answers reject the caller's future.
+		string failure = null;
+		GameRpc.JsonRPC<int>("add", 1, 1).Error += (code, message, data) => failure = message;
+		server.GetContext().Response.Close();
+		for (int i = 0; i < 500 && failure == null; i++, Thread.Sleep(10))
 		{
 			GameRpc.Update();
 		}
-		Engine.Advance(TypeIndexedSharedPromiseContainer<int>.DefaultTimeoutInSeconds + 1f);
-		Assert.False(settled);
+		Assert.Equal("Empty response", failure);
+		server.Stop();
+
+		failure = null;
+		GameRpc.JsonRPC<int>("add", 1, 1).Error += (code, message, data) => failure = message;
+		for (int i = 0; i < 500 && failure == null; i++, Thread.Sleep(10))
+		{
+			GameRpc.Update();
+		}
+		Assert.NotNull(failure);
 	}
 
 	[Fact]

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.WWW: a real HTTP request (POST when there is a body, else GET) made with
-// System.Net.Http in the background. isDone turns true when it ends (failed or not).
+// System.Net.Http in the background. isDone turns true when it ends (failed or not); error is null
+// unless it failed, then the status line or the network error's message.
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -12,6 +13,7 @@ namespace UnityEngine
 
 		volatile bool m_IsDone;
 		byte[] m_Bytes;
+		string m_Error;
 
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
@@ -33,7 +35,13 @@ namespace UnityEngine
 					using (HttpResponseMessage response = await s_Client.SendAsync(request).ConfigureAwait(false))
 					{
 						m_Bytes = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+						if (!response.IsSuccessStatusCode)
+							m_Error = (int)response.StatusCode + " " + response.ReasonPhrase;
 					}
+				}
+				catch (System.Exception e)
+				{
+					m_Error = e.Message;
 				}
 				finally
 				{
@@ -43,6 +51,7 @@ namespace UnityEngine
 		}
 
 		public bool isDone => m_IsDone;
+		public string error => m_IsDone ? m_Error : null;
 		public byte[] bytes => m_IsDone ? m_Bytes ?? new byte[0] : new byte[0];
 	}
 }
