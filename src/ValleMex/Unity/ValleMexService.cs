@@ -50,8 +50,7 @@ namespace ValleMex.Unity
 
             for(uint i=0; i < numberOfSubMessages; i++)
             {
-                // The index is not passed. Each pass reads by the parent message id.
-                var subMessage = ValleMex.ServiceGetMessage(messageId);
+                var subMessage = ValleMex.ServiceGetMessage(ValleMex.ServiceGetSubMessageByIndex(messageId, i));
                 if (subMessage != null)
                 {
                     subMessages.Add(subMessage.Value);
